@@ -240,7 +240,7 @@ namespace SharePointWorkflowServices
 			{
 				SecurityHelper.RevertToSelf();
 
-				DirectorySearcher ds = new DirectorySearcher();
+				DirectorySearcher ds = new DirectorySearcher(new DirectoryEntry());
 				DestObject d = new DestObject();
 
 				FQN = FQN.Trim();
@@ -280,7 +280,7 @@ namespace SharePointWorkflowServices
 					{
 						d.Name = empEntry.Properties["sAMAccountName"].Value.ToString();
 					}
-					d.Type = empEntry.SchemaEntry.Name;
+					d.Type = empEntry.SchemaClassName;
 
 					if (empEntry.Properties["mail"].Value != null)
 					{
@@ -306,7 +306,7 @@ namespace SharePointWorkflowServices
 			{
 				SecurityHelper.RevertToSelf();
 
-				DirectorySearcher ds = new DirectorySearcher();
+				DirectorySearcher ds = new DirectorySearcher(new DirectoryEntry());
 
 				FQN = FQN.Trim();
 				string searchTemp = "";
@@ -357,7 +357,7 @@ namespace SharePointWorkflowServices
 				{
 					destObj.Name = empEntry.Properties["sAMAccountName"].Value.ToString();
 				}
-				destObj.Type = empEntry.SchemaEntry.Name;
+				destObj.Type = empEntry.SchemaClassName;
 
 				if (empEntry.Properties["mail"].Value != null)
 				{

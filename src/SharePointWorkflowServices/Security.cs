@@ -401,7 +401,7 @@ namespace SharePointWorkflowServices
 		private static ArrayList GetADGroupUsers(string groupName)
 		{
 			//Setup the Searcher Object
-			DirectorySearcher ds = new DirectorySearcher();
+			DirectorySearcher ds = new DirectorySearcher(new DirectoryEntry());
 
 			//Match the group name on the samAccountName attribute, as this will contain the
 			//(legacy windows 2000 format) account name.
@@ -429,7 +429,7 @@ namespace SharePointWorkflowServices
 		private static string GetUserADPath(string FQN)
 		{
 			//Setup the Searcher Object
-			DirectorySearcher ds = new DirectorySearcher();
+			DirectorySearcher ds = new DirectorySearcher(new DirectoryEntry());
 
 			//Allow for Group name retrieval from ~\GROUPNAME sythax or DOMAIN\GROUPNAME
 			FQN = FQN.Trim();

@@ -15,6 +15,7 @@ using System.Xml;
 using SourceCode.SharePoint;
 using SourceCode.SharePointWorkflowServicesWebObject;
 using SourceCode.SharePointWorkflowServices2005.ConfigObject;
+using Action = SourceCode.SharePointWorkflowServices2005.ConfigObject.Action;
 using K2SPUtilities;
 
 namespace SharePointWorkflowServices {
@@ -184,8 +185,8 @@ namespace SharePointWorkflowServices {
             if (wpCWFData.myState["EditWorkflow"] == null)
                 wpCWFData.myState["EditWorkflow"] = "false";
 
-            if (wpCWFData.myState["UploadedWorkflow"] == null)
-                wpCWFData.myState["UploadedWorkflow"] = "false";
+            if (wpCWFData.myState["UploadWorkflow"] == null)
+                wpCWFData.myState["UploadWorkflow"] = "false";
 
             Panels1.SaveState += new UCBase.EventHandlerSaveState(Panels1_SaveState);
             Panels1.InitPageTitle += new UCBase.EventHandlerInitPageTitle(Panels1_InitPageTitle);

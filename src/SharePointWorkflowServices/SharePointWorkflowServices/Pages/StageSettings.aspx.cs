@@ -445,7 +445,7 @@ namespace SharePointWorkflowServices.Pages
             ucCWFData.myState["Instructions"] = "";
             ucCWFData.myState["NotifyByEmail"] = false.ToString();
             ucCWFData.ucPage = "pnlAddUsers";
-            addNewUsers();
+            MoveNextPage();
         }
 
 		private void RemoveSelectedUsers_Click(object sender, System.EventArgs e)

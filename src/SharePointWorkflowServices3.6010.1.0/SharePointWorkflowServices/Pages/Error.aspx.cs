@@ -3,7 +3,7 @@ using SourceCode.SharePoint;
 using System.Resources;
 
 using SourceCode.SharePointWorkflowServicesWebObject;
-using SourceCode.SharePointWorkflowServices2005.ConfigObject.Config;
+using static SourceCode.SharePointWorkflowServices2005.ConfigObject.Config;
 using SourceCode.SharePointWorkflowServices2005.ConfigObject;
 
 namespace SharePointWorkflowServices.Pages

@@ -10,7 +10,7 @@ using System.Web.SessionState;
 using SourceCode.SharePointWorkflowServices20062007.WFSearch;
 
 using SourceCode.SharePointWorkflowServicesWebObject;
-using SourceCode.SharePointWorkflowServices2005.ConfigObject.Config;
+using static SourceCode.SharePointWorkflowServices2005.ConfigObject.Config;
 using SourceCode.SharePointWorkflowServices2005.ConfigObject;
 
 namespace SharePointWorkflowServices.Pages

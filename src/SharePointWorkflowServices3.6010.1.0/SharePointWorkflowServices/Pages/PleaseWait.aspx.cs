@@ -5,7 +5,7 @@ using System.Resources;
 
 using SourceCode.SharePointWorkflowServicesWebObject;
 using SourceCode.SharePointWorkflowServices2005.ConfigObject;
-using SourceCode.SharePointWorkflowServices2005.ConfigObject.Config;
+using static SourceCode.SharePointWorkflowServices2005.ConfigObject.Config;
 
 namespace SharePointWorkflowServices.Pages
 {

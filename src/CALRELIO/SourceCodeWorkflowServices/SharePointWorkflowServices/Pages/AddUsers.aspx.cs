@@ -234,11 +234,11 @@ namespace SharePointWorkflowServices.Pages
         /// <returns>An array of users</returns>
 		private Array GetUsers()
 		{
+			Array usersReturned = null;
 			try
 			{
 				int nArraySize = 1;
 				Array users = null;
-				Array usersReturned = null;
 				ArrayList arrList = new ArrayList();
 				if(Users != "" & Users != null)
 				{

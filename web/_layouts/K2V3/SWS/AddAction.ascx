@@ -1,0 +1,16 @@
+<%@ Control Language="c#" AutoEventWireup="false" Inherits="SharePointWorkflowServices.Pages.AddAction" %>
+<%@ Register TagPrefix="SWS" TagName="NavButtons" Src="NavButtons.ascx" %>
+<%@ Register TagPrefix="SWS" TagName="PageDescription" Src="PageDescription.ascx" %>
+<script language="javascript">
+function ShowDescription() {
+	var d = document.getElementById('<%= ddlActions.ClientID %>');
+	document.getElementById('<%= lblActionDescription.ClientID %>').innerHTML = d.options[d.selectedIndex].value;
+}
+</script>
+<SWS:PageDescription id="PageDescription1" runat="server"/>
+<table><tr>
+<td><h3><asp:Label id="lblSelectAction" runat="server"/></h3><asp:Label id="lblSelectActionInstructions" runat="server"/></td>
+<td id="tdDescription" runat="server"><asp:Label id="lblSelectAnAction" runat="server"/> <asp:DropDownList id="ddlActions" runat="server"/><br/>
+<asp:Label id="lblActionDescription" runat="server"/></td>
+</tr></table>
+<SWS:NavButtons id="NavButtons1" runat="server"/>
