@@ -1,4 +1,5 @@
 using System;
+using System.Xml;
 using Xunit;
 
 namespace SharePointWorkflowServices.Tests
@@ -20,56 +21,103 @@ namespace SharePointWorkflowServices.Tests
 			get { return site.Url("ConfigureWorkflow.aspx?List=" + SiteFixture.ListId + "&Folder=Shared%20Documents"); }
 		}
 
-		string Configurations
+		/// <summary>
+		/// The last instance of the configuration wizard on the K2 stand-in, holding what was published or removed.
+		/// </summary>
+		XmlNode LastWizardInstance()
 		{
-			get { return site.ReadData("sharepoint/site.xml"); }
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml(site.ReadData("k2.xml"));
+			XmlNodeList list = doc.SelectNodes("//ProcessInstance[@Name='SharePoint Workflow Services\\Workflow Configuration Wizard']");
+			return list[list.Count - 1];
+		}
+
+		static string Field(XmlNode instance, string kind, string name)
+		{
+			return instance.SelectSingleNode(kind + "[@Name='" + name + "']").InnerText;
+		}
+
+		Browser EditSeededWorkflow()
+		{
+			return site.Browser(null).Get(Entry).PostBack("Panels1$WorkflowMain1$rptProcesses$ctl01$lnkEditItem", null);
 		}
 
 		[Fact]
-		public void CreatePublishEditViewFlowAndDelete()
+		public void CreateAndPublish()
 		{
 			Browser b = site.Browser(null).Get(Entry);
+			Assert.Contains("Document Approval", b.Html);
 			b.PostBack("Panels1$WorkflowMain1$lnkCreateNewWorkflow", null);
-			b.PostBack("Panels1$WorkflowSettings1$NavButtons1$btnNext", null, "Panels1$WorkflowSettings1$txtName", "Review", "Panels1$WorkflowSettings1$txtDesc", "First draft");
+			b.PostBack("Panels1$WorkflowSettings1$NavButtons1$btnNext", null, "Panels1$WorkflowSettings1$txtName", "Review", "Panels1$WorkflowSettings1$txtDesc", "Draft");
 			b.PostBack("Panels1$StagesList1$lnkAddStage", null);
 			b.PostBack("Panels1$StageSettings1$lnkAddUsers", null, "Panels1$StageSettings1$txtName", "Approval");
-			b.PostBack("Panels1$AddUsers1$NavButtons1$btnNext", null, "Panels1$AddUsers1$txtUsers", "jdoe");
-			Assert.Contains("jdoe", b.Html);
+			b.PostBack("Panels1$AddUsers1$NavButtons1$btnNext", null, "Panels1$AddUsers1$txtUsers", "jdoe; Approvers; nobody");
+			Assert.Contains("John Doe", b.Html);
+			Assert.Contains("Approvers", b.Html);
+			Assert.Contains("nobody", b.Html);
 			b.PostBack("Panels1$ConfirmUsers1$NavButtons1$btnNext", null);
 			b.PostBack("Panels1$StageSettings1$NavButtons1$btnNext", null);
 			Assert.Contains("Approval", b.Html);
 			b.PostBack("Panels1$StagesList1$NavButtons1$btnNext", null);
 			b.PostBack("Panels1$ApprovedActions1$lnkAddAction", null);
 			b.PostBack("Panels1$AddAction1$NavButtons1$btnNext", null, "Panels1$AddAction1$ddlActions", "Deletes the source document.");
-			b.PostBack("Panels1$DeleteSourceDocument1$NavButtons1$btnNext", null);
+			b.PostBack("Panels1$DeleteSourceDocument1$NavButtons1$btnNext", null, "Panels1$DeleteSourceDocument1$DeleteOption", "rbDeleteSourceOnly");
 			Assert.Contains("Delete Source Document", b.Html);
 			b.PostBack("Panels1$ApprovedActions1$NavButtons1$btnNext", null);
 			b.PostBack("Panels1$DeclinedActions1$NavButtons1$btnNext", null);
-			Assert.Contains("btnPublish", b.Html);
-			Assert.Contains("Approval", b.Html);
+			Assert.Contains("John Doe", b.Html);
 			b.PostBack("btnPublish", null);
-			Assert.Contains("lnkEditItem", b.Html);
-			Assert.Contains("Review", b.Html);
-			Assert.Contains("First draft", Configurations);
+			XmlNode published = LastWizardInstance();
+			Assert.Equal("Review", published.Attributes["Folio"].Value);
+			Assert.Equal("Publish", Field(published, "DataField", "Action"));
+			string config = Field(published, "XmlField", "Configuration");
+			Assert.Contains("<Name>John Doe</Name>", config);
+			Assert.Contains("<Name>Approvers</Name>", config);
+			Assert.Contains("<Name>Delete Source Document</Name>", config);
+			Assert.Contains("lnkCreateNewWorkflow", b.Html);
+		}
 
-			b.PostBack("Panels1$WorkflowMain1$lnkCreateNewWorkflow", null);
-			Assert.Contains("value=\"review|Review\"", b.Html);
-			Assert.Contains("A workflow with this name already exists.", b.Html);
+		[Fact]
+		public void EditAndPublishAgain()
+		{
+			Browser b = EditSeededWorkflow();
+			Assert.Contains("value=\"Document Approval\"", b.Html);
+			b.PostBack("Panels1$WorkflowSettings1$NavButtons1$btnPublish", null, "Panels1$WorkflowSettings1$txtDesc", "Revised");
+			XmlNode published = LastWizardInstance();
+			Assert.Equal("Document Approval", published.Attributes["Folio"].Value);
+			Assert.Contains("<Description>Revised</Description>", Field(published, "XmlField", "Configuration"));
+			Assert.Contains("<Title>Sign-off</Title>", Field(published, "XmlField", "Configuration"));
+		}
 
-			b.Get(Entry).PostBack("Panels1$WorkflowMain1$rptProcesses$ctl01$lnkEditItem", null);
-			b.PostBack("Panels1$WorkflowSettings1$NavButtons1$btnPublish", null, "Panels1$WorkflowSettings1$txtDesc", "Second draft");
-			Assert.Contains("Second draft", b.Html);
-			Assert.Contains("Second draft", Configurations);
-
-			b.PostBack("Panels1$WorkflowMain1$rptProcesses$ctl01$lnkEditItem", null);
-			b.PostBack("lnkViewFlow", null);
-			Assert.Contains("Approval", b.Html);
+		[Fact]
+		public void PreviewTheFlow()
+		{
+			Browser b = EditSeededWorkflow().PostBack("lnkDeclinedActions", null).PostBack("Panels1$DeclinedActions1$NavButtons1$btnNext", null);
+			Assert.True(b.Html.IndexOf("John Doe") < b.Html.IndexOf("Mary Smith") && b.Html.IndexOf("Review") > 0, "stages in order");
 			b.PostBack("btnBack", null);
-			Assert.Contains("Panels1$WorkflowSettings1$txtName", b.Html);
+			Assert.Contains("Panels1$DeclinedActions1$NavButtons1$btnNext", b.Html);
+		}
 
-			b.Get(Entry).PostBack("DeleteWorkflow", "0", "Panels1$WorkflowMain1$hDelete", "Delete");
-			Assert.Contains("There are no workflows in this location.", b.Html);
-			Assert.DoesNotContain("Second draft", Configurations);
+		[Fact]
+		public void SaveAndUpload()
+		{
+			Browser b = site.Browser(null).Get(Entry).PostBack("SaveWorkflow", "0");
+			Assert.StartsWith("<Config><Settings><Title>Document Approval</Title>", b.Html);
+			string saved = b.Html.Replace("<Title>Document Approval</Title>", "<Title>Uploaded</Title>");
+			b.Get(Entry).PostBack("Panels1$WorkflowMain1$lnkUploadWorkflow", null);
+			b.PostFile("Panels1$UploadWorkflow1$lnkSaveAndClose", null, "Panels1$UploadWorkflow1$fuWorkflowFile", saved);
+			Assert.Contains("value=\"Uploaded\"", b.Html);
+			b.PostBack("Panels1$WorkflowSettings1$NavButtons1$btnPublish", null);
+			Assert.Contains("<Title>Uploaded</Title>", Field(LastWizardInstance(), "XmlField", "Configuration"));
+		}
+
+		[Fact]
+		public void Delete()
+		{
+			site.Browser(null).Get(Entry).PostBack("DeleteWorkflow", "0", "Panels1$WorkflowMain1$hDelete", "Delete");
+			XmlNode removed = LastWizardInstance();
+			Assert.Equal("Remove", Field(removed, "DataField", "Action"));
+			Assert.Equal("Remove process: Document Approval", removed.Attributes["Folio"].Value);
 		}
 
 		[Fact]

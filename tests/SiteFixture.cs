@@ -121,7 +121,7 @@ namespace SharePointWorkflowServices.Tests
 
 		public Browser Get(string url)
 		{
-			return Send(url, null);
+			return Send(url, null, null);
 		}
 
 		/// <summary>
@@ -129,6 +129,14 @@ namespace SharePointWorkflowServices.Tests
 		/// for a link button or hand-made __doPostBack, the __EVENTTARGET; fields override the form's values.
 		/// </summary>
 		public Browser PostBack(string target, string argument, params string[] fields)
+		{
+			return PostFile(target, argument, null, null, fields);
+		}
+
+		/// <summary>
+		/// As PostBack, sending the form as multipart/form-data with fileContent as the file input fileField.
+		/// </summary>
+		public Browser PostFile(string target, string argument, string fileField, string fileContent, params string[] fields)
 		{
 			NameValueCollection form = Form();
 			bool button = Regex.IsMatch(Html, "<input[^>]*type=\"submit\"[^>]*name=\"" + Regex.Escape(target) + "\"", RegexOptions.IgnoreCase)
@@ -144,10 +152,17 @@ namespace SharePointWorkflowServices.Tests
 				form[fields[i]] = fields[i + 1];
 			StringBuilder body = new StringBuilder();
 			foreach(string k in form.AllKeys)
-				body.Append(HttpUtility.UrlEncode(k)).Append('=').Append(HttpUtility.UrlEncode(form[k])).Append('&');
+			{
+				if(fileField != null)
+					body.Append("--" + Boundary + "\r\nContent-Disposition: form-data; name=\"" + k + "\"\r\n\r\n" + form[k] + "\r\n");
+				else
+					body.Append(HttpUtility.UrlEncode(k)).Append('=').Append(HttpUtility.UrlEncode(form[k])).Append('&');
+			}
+			if(fileField != null)
+				body.Append("--" + Boundary + "\r\nContent-Disposition: form-data; name=\"" + fileField + "\"; filename=\"upload.xml\"\r\nContent-Type: text/xml\r\n\r\n" + fileContent + "\r\n--" + Boundary + "--\r\n");
 			Match action = Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"", RegexOptions.IgnoreCase);
 			string url = action.Success ? new Uri(new Uri(Url), HttpUtility.HtmlDecode(action.Groups[1].Value)).ToString() : Url;
-			return Send(url, body.ToString());
+			return Send(url, body.ToString(), fileField != null ? "multipart/form-data; boundary=" + Boundary : "application/x-www-form-urlencoded");
 		}
 
 		/// <summary>
@@ -159,7 +174,7 @@ namespace SharePointWorkflowServices.Tests
 			foreach(Match m in Regex.Matches(Html, "<input[^>]*>", RegexOptions.IgnoreCase))
 			{
 				string name = Attr(m.Value, "name"), type = (Attr(m.Value, "type") ?? "text").ToLower();
-				if(name == null || type == "submit" || type == "button" || type == "image" || type == "file")
+				if(name == null || type == "submit" || type == "button" || type == "image" || type == "file" || m.Value.IndexOf(" disabled") >= 0)
 					continue;
 				if((type == "checkbox" || type == "radio") && m.Value.IndexOf("checked") < 0)
 					continue;
@@ -171,7 +186,7 @@ namespace SharePointWorkflowServices.Tests
 				Match opt = Regex.Match(m.Groups[2].Value, "<option[^>]*selected[^>]*>", RegexOptions.IgnoreCase);
 				if(!opt.Success)
 					opt = Regex.Match(m.Groups[2].Value, "<option[^>]*>", RegexOptions.IgnoreCase);
-				if(name != null && opt.Success && m.Groups[1].Value.IndexOf("multiple") < 0)
+				if(name != null && opt.Success && m.Groups[1].Value.IndexOf("multiple") < 0 && m.Groups[1].Value.IndexOf(" disabled") < 0)
 					form[name] = Attr(opt.Value, "value");
 			}
 			foreach(Match m in Regex.Matches(Html, "<textarea([^>]*)>(.*?)</textarea>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
@@ -186,7 +201,9 @@ namespace SharePointWorkflowServices.Tests
 			return m.Success ? HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
 		}
 
-		Browser Send(string url, string body)
+		const string Boundary = "----SwsTestBoundary";
+
+		Browser Send(string url, string body, string contentType)
 		{
 			for(int hops = 0; ; hops++)
 			{
@@ -199,7 +216,7 @@ namespace SharePointWorkflowServices.Tests
 				if(body != null)
 				{
 					req.Method = "POST";
-					req.ContentType = "application/x-www-form-urlencoded";
+					req.ContentType = contentType;
 					byte[] b = Encoding.UTF8.GetBytes(body);
 					using(Stream s = req.GetRequestStream())
 						s.Write(b, 0, b.Length);

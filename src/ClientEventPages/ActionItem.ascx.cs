@@ -1,7 +1,6 @@
 namespace SharePointWorkflowServices.ClientEventPages
 {
 	using System;
-	using System.Web.UI.WebControls;
 	using SourceCode.SharePointWorkflowServicesWebObject;
 
 	/// <summary>

@@ -21,14 +21,17 @@ namespace SharePointWorkflowServices.ClientEventPages
 
 		#region Methods
 
+		/// <summary>
+		///		Opens the folder of the item's first document when the panel is entered anew.
+		/// </summary>
 		public void SetupControls()
 		{
-			FolderFileView1.WebTitle = spWeb.ServerRelativeUrl;
-			FolderFileView1.ListName = spList.RootFolder.Name;
-			FolderFileView1.FolderPath = spWeb.GetFile(AttachedFiles[0].FolderAndFileURL).ParentFolder.Url;
-			FolderFileView1.Width = 200;
 			if (ucCWFData.myState["ShowInitial"] == "true")
 			{
+				FolderFileView1.WebTitle = spWeb.ServerRelativeUrl;
+				FolderFileView1.ListName = spList.RootFolder.Name;
+				FolderFileView1.FolderPath = AttachedFiles[0].Folder;
+				FolderFileView1.Width = 200;
 				FolderFileView1.ShowInitial = true;
 				ucCWFData.myState["ShowInitial"] = "false";
 			}
@@ -41,7 +44,6 @@ namespace SharePointWorkflowServices.ClientEventPages
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			FolderFileView1.AttachedFiles = AttachedFiles;
-			FolderFileView1.FilesListView1.AttachedFiles = AttachedFiles;
 			FolderFileView1.SaveTheFiles += new FolderFileView.SaveAllFiles(FolderFileView1_SaveTheFiles);
 			FolderFileView1.BackClicked += new FolderFileView.ClickBack(FolderFileView1_BackClicked);
 			FolderFileView1.FolderSelected += new FolderFileView.SelectFolder(FolderFileView1_FolderSelected);
@@ -60,6 +62,8 @@ namespace SharePointWorkflowServices.ClientEventPages
 
 		private void FolderFileView1_FolderSelected(string folderUrl, string listName)
 		{
+			FolderFileView1.FolderPath = folderUrl;
+			FolderFileView1.ListName = listName;
 		}
 
 		#endregion

@@ -98,6 +98,19 @@ namespace SourceCode.SharePointWorkflowServicesWebObject
 		}
 
 		/// <summary>
+		/// Posts back to the executing page beside the requested one (under the web's url), also after a
+		/// Server.Transfer, for which Mono would write the site-relative /_layouts/ path.
+		/// </summary>
+		protected override void OnPreRender(EventArgs e)
+		{
+			base.OnPreRender(e);
+			if (Form != null)
+			{
+				Form.Action = VirtualPathUtility.GetFileName(Request.CurrentExecutionFilePath) + Request.Url.Query;
+			}
+		}
+
+		/// <summary>
 		/// Keeps the state and the files for the next postback.
 		/// </summary>
 		protected override object SaveViewState()

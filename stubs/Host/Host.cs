@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Net;
+using System.Threading;
 using System.Web;
 using System.Web.Hosting;
 
@@ -76,7 +77,11 @@ namespace SharePointWorkflowServices.Host
 		{
 			Reply reply = new Reply();
 			MemoryStream output = new MemoryStream();
-			HttpRuntime.ProcessRequest(new Request(verb, path, query, headers, body, reply, output));
+			Request request = new Request(verb, path, query, headers, body, reply, output);
+			// A thread of its own per request: Mono leaves a swallowed Response.End abort pending on the thread
+			Thread thread = new Thread(delegate() { HttpRuntime.ProcessRequest(request); });
+			thread.Start();
+			request.Done.WaitOne();
 			reply.Body = output.ToArray();
 			return reply;
 		}
@@ -91,6 +96,7 @@ namespace SharePointWorkflowServices.Host
 			byte[] body;
 			Reply reply;
 			MemoryStream output;
+			public ManualResetEvent Done = new ManualResetEvent(false);
 
 			public Request(string verb, string path, string query, Hashtable headers, byte[] body, Reply reply, MemoryStream output)
 				: base(path.TrimStart('/'), query, new StringWriter())
@@ -120,6 +126,7 @@ namespace SharePointWorkflowServices.Host
 			public override void SendStatus(int statusCode, string statusDescription) { reply.Status = statusCode; }
 			public override void SendKnownResponseHeader(int index, string value) { reply.Headers.Add(new string[] { GetKnownResponseHeaderName(index), value }); }
 			public override void SendUnknownResponseHeader(string name, string value) { reply.Headers.Add(new string[] { name, value }); }
+			public override void EndOfRequest() { Done.Set(); }
 			public override void SendResponseFromMemory(byte[] data, int length) { output.Write(data, 0, length); }
 			public override void SendResponseFromFile(string filename, long offset, long length)
 			{

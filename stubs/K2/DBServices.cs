@@ -117,7 +117,7 @@ namespace SourceCode.ProcessFlow2005.WebService
 			Hashtable durations = new Hashtable();
 			foreach (XmlElement instance in MainInstances(folderId, subFolder))
 			{
-				string name = K2Store.Field(instance, "DataField", "MainWorkflowName");
+				string name = WorkflowName(instance);
 				if (!names.Contains(name))
 				{
 					names.Add(name);
@@ -151,7 +151,7 @@ namespace SourceCode.ProcessFlow2005.WebService
 			{
 				string finish = instance.GetAttribute("FinishDate");
 				XmlElement e = result.CreateElement("ProcessInstance");
-				e.SetAttribute("ProcessName", K2Store.Field(instance, "DataField", "MainWorkflowName"));
+				e.SetAttribute("ProcessName", WorkflowName(instance));
 				e.SetAttribute("PID", instance.GetAttribute("ID"));
 				e.SetAttribute("Folio", instance.GetAttribute("Folio"));
 				e.SetAttribute("StartDate", instance.GetAttribute("StartDate"));
@@ -175,7 +175,8 @@ namespace SourceCode.ProcessFlow2005.WebService
 				foreach (XmlElement instance in K2Store.Section(K2Store.Load(), "ProcessInstances").ChildNodes)
 				{
 					string config = K2Store.Field(instance, "XmlField", "Configuration");
-					if (K2Store.Field(instance, "DataField", "MainProcessId") == instance.GetAttribute("ID")
+					string main = K2Store.Field(instance, "DataField", "MainProcessId");
+					if (instance.GetAttribute("Name") != K2Store.WizardProcess && config.Length > 0 && (main.Length == 0 || main == instance.GetAttribute("ID"))
 						&& string.Compare(K2Store.ConfigValue(config, "SourceDocumentLibrary", "SPSDocumentLibraryID"), folderId, true) == 0
 						&& string.Compare(K2Store.ConfigValue(config, "SourceDocumentLibrary", "SPSDocumentLibrary"), subFolder, true) == 0)
 					{
@@ -184,6 +185,15 @@ namespace SourceCode.ProcessFlow2005.WebService
 				}
 			}
 			return instances;
+		}
+
+		/// <summary>
+		/// The configured workflow's title: MainWorkflowName, else the title in its Configuration.
+		/// </summary>
+		static string WorkflowName(XmlElement instance)
+		{
+			string name = K2Store.Field(instance, "DataField", "MainWorkflowName");
+			return name.Length > 0 ? name : K2Store.ConfigValue(K2Store.Field(instance, "XmlField", "Configuration"), "Settings", "Title");
 		}
 
 		/// <summary>

@@ -47,8 +47,7 @@ namespace SourceCode.K2ROM
 		}
 
 		/// <summary>
-		/// Stores the instance as Active; an instance of a configured workflow gets its worklist items; an instance
-		/// left without open items (e.g. of the configuration wizard) completes at once.
+		/// Stores the instance as Active. No process definition runs: worklist items come from the store's seed.
 		/// </summary>
 		public void StartProcessInstance(ProcessInstance pi, bool sync)
 		{
@@ -66,12 +65,7 @@ namespace SourceCode.K2ROM
 				e.SetAttribute("FinishDate", "");
 				e.SetAttribute("Originator", User.FQN);
 				K2Store.Section(doc, "ProcessInstances").AppendChild(e);
-				if (pi.name != K2Store.WizardProcess && pi.XmlFields["Configuration"].Value.Length > 0)
-				{
-					K2Store.StartConfiguredWorkflow(doc, pi, User.FQN);
-				}
 				pi.Write(e);
-				K2Store.CompleteIfDone(doc, e);
 				K2Store.Save(doc);
 			}
 		}

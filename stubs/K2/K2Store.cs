@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using System.Web;
 using System.Xml;
 
@@ -154,7 +153,7 @@ namespace SourceCode.K2ROM
 
 		#endregion
 
-		#region Process logic stand-in
+		#region Configuration and completion
 
 		/// <summary>
 		/// The text of the first child named name of the first element named parent in a Configuration XML, "" if none.
@@ -181,111 +180,6 @@ namespace SourceCode.K2ROM
 			}
 			instance.SetAttribute("Status", "Completed");
 			instance.SetAttribute("FinishDate", Now);
-		}
-
-		/// <summary>
-		/// What the configured workflow does when it starts: sets the fields the work item pages read, stores the
-		/// process flow object for the instance and creates a worklist item for each user of the first stage.
-		/// </summary>
-		internal static void StartConfiguredWorkflow(XmlDocument doc, ProcessInstance pi, string user)
-		{
-			XmlDocument config = new XmlDocument();
-			config.LoadXml(pi.XmlFields["Configuration"].Value);
-			string title = ConfigValue(config.OuterXml, "Settings", "Title");
-			XmlElement stage = (XmlElement)config.GetElementsByTagName("Stage")[0];
-			pi.DataFields["MainProcessId"].Value = pi.ID;
-			pi.DataFields["MainWorkflowName"].Value = title.Length > 0 ? title : pi.Folio;
-			pi.DataFields["StageType"].Value = stage == null || stage["Type"] == null ? "" : stage["Type"].InnerText;
-			pi.DataFields["ForwardFor"].Value = "";
-			pi.DataFields["IAmRoot"].Value = true;
-
-			ArrayList targets = new ArrayList();
-			ArrayList members = new ArrayList();
-			string flow = BuildProcessFlow(config.OuterXml, targets, members);
-			if (flow != null)
-			{
-				XmlElement e = doc.CreateElement("ProcessFlow");
-				e.SetAttribute("ID", pi.ID.ToString());
-				e.SetAttribute("LockID", "");
-				e.InnerText = flow;
-				Section(doc, "ProcessFlows").AppendChild(e);
-			}
-			if (stage == null)
-			{
-				return;
-			}
-			string domain = user.IndexOf('\\') > 0 ? user.Substring(0, user.IndexOf('\\') + 1) : "";
-			int n = 0;
-			foreach (XmlElement dest in stage.GetElementsByTagName("DestObject"))
-			{
-				XmlElement item = doc.CreateElement("WorklistItem");
-				item.SetAttribute("SN", pi.ID + "_" + (n + 1));
-				item.SetAttribute("User", domain + (dest["CN"] == null ? "" : dest["CN"].InnerText));
-				item.SetAttribute("ProcInstID", pi.ID.ToString());
-				item.SetAttribute("Status", "Open");
-				Hashtable fields = new Hashtable();
-				fields["Target"] = n < targets.Count ? targets[n] : "";
-				fields["Member"] = n < members.Count ? members[n] : "";
-				fields["Forward"] = false;
-				WriteFields(item, "DataField", fields);
-				Section(doc, "WorklistItems").AppendChild(item);
-				n++;
-			}
-		}
-
-		/// <summary>
-		/// Builds the runtime process flow object with the program's own ProcessFlow library (found by name, since it is
-		/// compiled into the program): new ProcessFlow(Config.createObject(xml).ProcessUserViewXML, true). Fills the
-		/// guids of the first step's targets and of each target's first member. Null when the library is not loaded.
-		/// </summary>
-		static string BuildProcessFlow(string configXml, ArrayList targets, ArrayList members)
-		{
-			Type configType = FindType("SourceCode.SharePointWorkflowServices2005.ConfigObject.Config");
-			Type flowType = FindType("SourceCode.ProcessFlow2005.Runtime.ProcessFlow");
-			if (configType == null || flowType == null)
-			{
-				return null;
-			}
-			object config = configType.GetMethod("createObject", new Type[] { typeof(string) }).Invoke(null, new object[] { configXml });
-			object flow = Activator.CreateInstance(flowType, new object[] { Get(config, "ProcessUserViewXML"), true });
-			IList steps = (IList)Get(flow, "Steps");
-			if (steps.Count > 0)
-			{
-				foreach (object target in (IList)Get(steps[0], "Targets"))
-				{
-					IList targetMembers = (IList)Get(target, "Members");
-					targets.Add(Get(target, "Guid"));
-					members.Add(targetMembers.Count > 0 ? Get(targetMembers[0], "Guid") : "");
-				}
-			}
-			return (string)flowType.GetMethod("GetSerializedXML", Type.EmptyTypes).Invoke(flow, null);
-		}
-
-		static Type FindType(string name)
-		{
-			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type type = assembly.GetType(name);
-				if (type != null)
-				{
-					return type;
-				}
-			}
-			return null;
-		}
-
-		/// <summary>
-		/// The value of a public property or field, null when there is none.
-		/// </summary>
-		static object Get(object o, string name)
-		{
-			PropertyInfo property = o.GetType().GetProperty(name);
-			if (property != null)
-			{
-				return property.GetValue(o, null);
-			}
-			FieldInfo field = o.GetType().GetField(name);
-			return field == null ? null : field.GetValue(o);
 		}
 
 		#endregion

@@ -149,6 +149,9 @@ namespace SharePointWorkflowServices.Admin
                         case 7:
                             chkView.Checked = true;
                             break;
+                        case 8:
+                            chkViewParticipate.Checked = true;
+                            break;
                         case 9:
                             chkAdmin.Checked = true;
                             break;
@@ -218,6 +221,8 @@ namespace SharePointWorkflowServices.Admin
                     filterPermissions += "6,";
                 if(chkView.Checked)
                     filterPermissions += "7,";
+                if(chkViewParticipate.Checked)
+                    filterPermissions += "8,";
                 if(chkAdmin.Checked)
                     filterPermissions += "9,";
 

@@ -130,7 +130,7 @@ namespace SharePointWorkflowServices.Pages
 					break;
 					
 				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.Next:
-					pageName = "pnlWorkflowSettings";
+					pageName = "pnlApproved";
 						
 					break;
 					

@@ -720,7 +720,7 @@ namespace SourceCode.SharePoint.UserControls
 					dataCell0.CssClass = "ms-vh2";
 					dataCell0.Width = new Unit("1px");
 					dataCell0.Wrap = false;
-					dataCell0.Attributes["Style"] = "PADDING-BOTTOM: 6px; PADDING-RIGHT: 3px; PADDING-LEFT: 3px; PADDING-RIGHT: 6px; PADDING-TOP: 6px;";
+					dataCell0.Attributes["Style"] = "PADDING-BOTTOM: 6px; PADDING-LEFT: 3px; PADDING-RIGHT: 6px; PADDING-TOP: 6px;";
 					dataRow.Cells.Add(dataCell0);					
 
 					if (ShowCheckBox)

@@ -1,6 +1,6 @@
 <%@ Control Language="c#" AutoEventWireup="false" Inherits="SharePointWorkflowServices.Reports.AttachedDocuments" %>
 <%@ Register TagPrefix="SWS" TagName="FilesListView" Src="FilesListView.ascx" %>
-<asp:LinkButton id="lnkBack" runat="server">Back to</asp:LinkButton><br/>
-<asp:Label id="lblProcess" runat="server">Process</asp:Label> <asp:Label id="lblProcessNameLabel" runat="server"/><br/>
-<asp:Label id="lblProcessFolio" runat="server">Folio</asp:Label> <asp:Label id="lblProcessFolioLabel" runat="server"/>
+<asp:LinkButton id="lnkBack" runat="server" EnableViewState="false">Back to</asp:LinkButton><br/>
+<asp:Label id="lblProcess" runat="server" EnableViewState="false">Process</asp:Label> <asp:Label id="lblProcessNameLabel" runat="server"/><br/>
+<asp:Label id="lblProcessFolio" runat="server" EnableViewState="false">Folio</asp:Label> <asp:Label id="lblProcessFolioLabel" runat="server"/>
 <SWS:FilesListView id="FilesListView1" runat="server"/>

@@ -41,17 +41,17 @@ function Reorder(sel, n, count) {
 <asp:TableRow><asp:TableCell><asp:LinkButton id="lnkWorkflowSettings" runat="server">Workflow settings</asp:LinkButton></asp:TableCell></asp:TableRow>
 <asp:TableRow><asp:TableCell><asp:LinkButton id="lnkStagesList" runat="server">Stages</asp:LinkButton>
 <asp:Table id="tblStages" runat="server"><asp:TableRow><asp:TableCell>
-<asp:Repeater id="rptStages" runat="server" EnableViewState="false"><ItemTemplate><asp:LinkButton id="lnkStage" runat="server" CommandArgument='<%# DataBinder.Eval(Container.DataItem, "Number") %>' Text='<%# DataBinder.Eval(Container.DataItem, "Title") %>'/><br/></ItemTemplate></asp:Repeater>
+<asp:Repeater id="rptStages" runat="server"><ItemTemplate><asp:LinkButton id="lnkStage" runat="server" CommandArgument='<%# DataBinder.Eval(Container.DataItem, "Number") %>' Text='<%# DataBinder.Eval(Container.DataItem, "Title") %>'/><br/></ItemTemplate></asp:Repeater>
 </asp:TableCell></asp:TableRow></asp:Table>
 </asp:TableCell></asp:TableRow>
 <asp:TableRow><asp:TableCell><asp:LinkButton id="lnkApprovedActions" runat="server">Approved actions</asp:LinkButton>
 <asp:Table id="tblApprovedActions" runat="server"><asp:TableRow><asp:TableCell>
-<asp:Repeater id="rptApprovedActions" runat="server" EnableViewState="false"><ItemTemplate><asp:LinkButton id="lnkApprovedAction" runat="server" CommandArgument='<%# Container.ItemIndex %>' Text='<%# DataBinder.Eval(Container.DataItem, "Title") %>'/><br/></ItemTemplate></asp:Repeater>
+<asp:Repeater id="rptApprovedActions" runat="server"><ItemTemplate><asp:LinkButton id="lnkApprovedAction" runat="server" CommandArgument='<%# Container.ItemIndex %>' Text='<%# DataBinder.Eval(Container.DataItem, "Title") %>'/><br/></ItemTemplate></asp:Repeater>
 </asp:TableCell></asp:TableRow></asp:Table>
 </asp:TableCell></asp:TableRow>
 <asp:TableRow><asp:TableCell><asp:LinkButton id="lnkDeclinedActions" runat="server">Declined actions</asp:LinkButton>
 <asp:Table id="tblDeclinedActions" runat="server"><asp:TableRow><asp:TableCell>
-<asp:Repeater id="rptDeclinedActions" runat="server" EnableViewState="false"><ItemTemplate><asp:LinkButton id="lnkDeclinedAction" runat="server" CommandArgument='<%# Container.ItemIndex %>' Text='<%# DataBinder.Eval(Container.DataItem, "Title") %>'/><br/></ItemTemplate></asp:Repeater>
+<asp:Repeater id="rptDeclinedActions" runat="server"><ItemTemplate><asp:LinkButton id="lnkDeclinedAction" runat="server" CommandArgument='<%# Container.ItemIndex %>' Text='<%# DataBinder.Eval(Container.DataItem, "Title") %>'/><br/></ItemTemplate></asp:Repeater>
 </asp:TableCell></asp:TableRow></asp:Table>
 </asp:TableCell></asp:TableRow>
 <asp:TableRow><asp:TableCell><asp:LinkButton id="lnkViewFlow" runat="server">View flow</asp:LinkButton></asp:TableCell></asp:TableRow>

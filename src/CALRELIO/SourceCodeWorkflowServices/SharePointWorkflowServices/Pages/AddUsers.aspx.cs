@@ -338,7 +338,7 @@ namespace SharePointWorkflowServices.Pages
 					}
 					break;
 
-				case UCBase.NavButton.Back:
+				case UCBase.NavButton.Cancel:
 					goTo = "pnlStageSettings";
 					break;
 			}

@@ -488,7 +488,7 @@ namespace SharePointWorkflowServices.Pages
                         System.Text.ASCIIEncoding ascii = new System.Text.ASCIIEncoding();
                         byte[] contents = ascii.GetBytes(xmlstream);
                         Response.BinaryWrite(contents);
-                        Response.End();
+                        Response.Flush(); Response.SuppressContent = true;
                     }
 
 
