@@ -16,8 +16,8 @@ export MONO_IOMAP=all
 WEB=http://127.0.0.1:$PORT/sites/demo/_layouts/K2V3/SWS
 LIST='{0d7b3a52-2c1e-4b8f-9a6d-5e4f3c2b1a01}'
 echo "Configure workflows: $WEB/ConfigureWorkflow.aspx?List=$LIST&Folder=Shared%20Documents"
-echo "Start a workflow:    $WEB/ClientEvent.aspx?Process=<workflow>&List=$LIST&Folder=Shared%20Documents&File=Shared%20Documents/Budget.txt"
-echo "Work item:           $WEB/ClientEvent.aspx?SN=<serial number>"
+echo "Start a workflow:    $WEB/ClientEvent.aspx?Process=Document%20Approval&List=$LIST&Folder=Shared%20Documents&File=Shared%20Documents/Proposal.txt"
+echo "Work item:           $WEB/ClientEvent.aspx?SN=2_1 (as DEMO\\jdoe)"
 echo "File report:         $WEB/WorkflowReport.aspx?List=$LIST&Folder=Shared%20Documents&File=Shared%20Documents/Budget.txt"
 echo "Folder report:       $WEB/FolderWorkflowReport.aspx?List=$LIST&Folder=Shared%20Documents"
 echo "Administration:      $WEB/SWSAdministration.aspx"

@@ -33,7 +33,7 @@ namespace SharePointWorkflowServices.Tests
 
 		static Browser Users(Browser stages)
 		{
-			return stages.PostBack("lnkUsersForStage", Regex.Match(stages.Html, "lnkUsersForStage[^0-9]*([0-9]+)").Groups[1].Value);
+			return stages.PostBack("lnkUsersForStage", Regex.Match(stages.Html, "lnkUsersForStage&#39;,&#39;([0-9]+)").Groups[1].Value);
 		}
 
 		[Fact]

@@ -161,11 +161,15 @@ namespace SharePointWorkflowServices.FilterService
 		}
 
 		/// <summary>
-		/// The process names in order of their first instance; a process's ID is its position + 1.
+		/// The deployed processes of the store, then the names of other instances; a process's ID is its position + 1.
 		/// </summary>
 		static ArrayList ProcessNames(XmlDocument doc)
 		{
 			ArrayList names = new ArrayList();
+			foreach (XmlElement process in K2Store.Section(doc, "Processes").ChildNodes)
+			{
+				names.Add(process.GetAttribute("Name"));
+			}
 			foreach (XmlElement instance in K2Store.Section(doc, "ProcessInstances").ChildNodes)
 			{
 				if (!names.Contains(instance.GetAttribute("Name")))

@@ -35,7 +35,7 @@ namespace SharePointWorkflowServices.Pages
 			}
 
 			// reset the Error Message
-			if (ucCWFData.myState["ErrorMsg"].Length > 0)
+			if (ucCWFData.myState["ErrorMsg"].Length > 0 && ErrorInSWS != null)
 				ErrorInSWS(ucCWFData.myState["ErrorMsg"]);
 
 			ucCWFData.myState["ErrorMsg"] = "";
