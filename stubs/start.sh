@@ -5,7 +5,7 @@ set -e
 cd "$(dirname "$0")/.."
 PORT=${PORT:-8080}
 export SWS_DATA=${SWS_DATA:-$PWD/data}
-dotnet build SharePointWorkflowServices.sln -v q -nologo > /dev/null
+dotnet build SharePointWorkflowServices.sln -v q -nologo -clp:ErrorsOnly
 if [ ! -d "$SWS_DATA" ]; then
 	mkdir -p "$SWS_DATA"
 	cp -r stubs/SharePoint/seed "$SWS_DATA/sharepoint"
