@@ -128,15 +128,27 @@ namespace SourceCode.ProcessFlow2005.Runtime
 
 		public Member FindMember(string guid)
 		{
+			foreach (Member member in AllMembers())
+			{
+				if (member.guid == guid) return member;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Every member of every step, forwarded ones too.
+		/// </summary>
+		private MemberArrayList AllMembers()
+		{
+			MemberArrayList all = new MemberArrayList();
 			foreach (Step step in steps)
 			{
 				foreach (Target target in step.targets)
 				{
-					Member found = target.FindMember(guid);
-					if (found != null) return found;
+					target.CollectMembers(all);
 				}
 			}
-			return null;
+			return all;
 		}
 
 		#endregion
@@ -261,16 +273,8 @@ namespace SourceCode.ProcessFlow2005.Runtime
 		/// </summary>
 		public string RenderProcessViewPropertyHTMLDocument(PropertyGridSettings settings)
 		{
-			MemberArrayList all = new MemberArrayList();
-			foreach (Step step in steps)
-			{
-				foreach (Target target in step.targets)
-				{
-					target.CollectMembers(all);
-				}
-			}
 			ArrayList rows = new ArrayList();
-			foreach (Member member in all)
+			foreach (Member member in AllMembers())
 			{
 				string value = member.GetProperty(settings.propertyName);
 				if (value == null || value.Length == 0) continue;

@@ -36,15 +36,8 @@ namespace SourceCode.ProcessFlow2005.WebService
 			lock (K2Store.Sync)
 			{
 				XmlDocument doc = K2Store.Load();
-				XmlElement flows = K2Store.Section(doc, "ProcessFlows");
-				XmlElement flow = K2Store.Find(flows, "ID", mainProcessId.ToString());
-				if (flow == null)
-				{
-					flow = doc.CreateElement("ProcessFlow");
-					flow.SetAttribute("ID", mainProcessId.ToString());
-					flows.AppendChild(flow);
-				}
-				else if (flow.GetAttribute("LockID").Length > 0)
+				XmlElement flow = K2Store.FindOrAdd(K2Store.Section(doc, "ProcessFlows"), "ProcessFlow", "ID", mainProcessId.ToString());
+				if (flow.GetAttribute("LockID").Length > 0)
 				{
 					return "";
 				}
@@ -263,22 +256,8 @@ namespace SourceCode.ProcessFlow2005.WebService
 
 		static void UpdateRolesPermissions(XmlDocument doc, string siteGuid, string role, string permissions)
 		{
-			XmlElement sites = K2Store.Section(doc, "SitePermissions");
-			XmlElement site = K2Store.Find(sites, "ID", siteGuid);
-			if (site == null)
-			{
-				site = doc.CreateElement("Site");
-				site.SetAttribute("ID", siteGuid);
-				sites.AppendChild(site);
-			}
-			XmlElement group = K2Store.Find(site, "Name", role);
-			if (group == null)
-			{
-				group = doc.CreateElement("SiteGroup");
-				group.SetAttribute("Name", role);
-				site.AppendChild(group);
-			}
-			group.SetAttribute("Permissions", permissions);
+			XmlElement site = K2Store.FindOrAdd(K2Store.Section(doc, "SitePermissions"), "Site", "ID", siteGuid);
+			K2Store.FindOrAdd(site, "SiteGroup", "Name", role).SetAttribute("Permissions", permissions);
 		}
 
 		static string Permissions(string siteGuid, string siteGroup)

@@ -41,14 +41,10 @@ namespace SharePointWorkflowServices.FilterService
 			lock (K2Store.Sync)
 			{
 				XmlDocument doc = K2Store.Load();
-				XmlElement templates = K2Store.Section(doc, "Templates");
-				XmlElement template = K2Store.Find(templates, "User", userName);
-				if (template == null)
+				XmlElement template = K2Store.FindOrAdd(K2Store.Section(doc, "Templates"), "Template", "User", userName);
+				if (!template.HasAttribute("ID"))
 				{
-					template = doc.CreateElement("Template");
-					template.SetAttribute("User", userName);
 					template.SetAttribute("ID", K2Store.NextId(doc, "NextTemplID").ToString());
-					templates.AppendChild(template);
 					K2Store.Save(doc);
 				}
 				return int.Parse(template.GetAttribute("ID"));
@@ -140,7 +136,7 @@ namespace SharePointWorkflowServices.FilterService
 		}
 
 		/// <summary>
-		/// Table 0: ProcessID, ProcessSetID, ProcessName (full name) of each process with instances.
+		/// Table 0: ProcessID, ProcessSetID, ProcessName (full name) of each deployed process and each process with instances.
 		/// </summary>
 		public DataSet UserProcessList(string userName)
 		{

@@ -64,6 +64,20 @@ namespace SourceCode.K2ROM
 			return null;
 		}
 
+		/// <summary>
+		/// As Find; when there is none, a new child element tag with that attribute value is added.
+		/// </summary>
+		internal static XmlElement FindOrAdd(XmlElement parent, string tag, string attribute, string value)
+		{
+			XmlElement e = Find(parent, attribute, value);
+			if (e == null)
+			{
+				e = (XmlElement)parent.AppendChild(parent.OwnerDocument.CreateElement(tag));
+				e.SetAttribute(attribute, value);
+			}
+			return e;
+		}
+
 		internal static XmlElement Instance(XmlDocument doc, int id)
 		{
 			return Find(Section(doc, "ProcessInstances"), "ID", id.ToString());

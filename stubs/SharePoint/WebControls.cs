@@ -32,59 +32,22 @@ namespace Microsoft.SharePoint.WebControls
 		}
 	}
 
-	public class CssLink : WebControl
+	/// <summary>
+	/// A SharePoint page control that renders nothing here.
+	/// </summary>
+	public class EmptyControl : WebControl
 	{
 		protected override void Render(HtmlTextWriter writer)
 		{
 		}
 	}
 
-	public class CustomJSUrl : WebControl
-	{
-		protected override void Render(HtmlTextWriter writer)
-		{
-		}
-	}
-
-	public class FormDigest : WebControl
-	{
-		protected override void Render(HtmlTextWriter writer)
-		{
-		}
-	}
-
-	public class Navigation : WebControl
-	{
-		protected override void Render(HtmlTextWriter writer)
-		{
-		}
-	}
-
-	public class PortalConnection : WebControl
-	{
-		protected override void Render(HtmlTextWriter writer)
-		{
-		}
-	}
-
-	public class ProjectProperty : WebControl
-	{
-		protected override void Render(HtmlTextWriter writer)
-		{
-		}
-	}
-
-	public class Theme : WebControl
-	{
-		protected override void Render(HtmlTextWriter writer)
-		{
-		}
-	}
-
-	public class ViewSearchForm : WebControl
-	{
-		protected override void Render(HtmlTextWriter writer)
-		{
-		}
-	}
+	public class CssLink : EmptyControl { }
+	public class CustomJSUrl : EmptyControl { }
+	public class FormDigest : EmptyControl { }
+	public class Navigation : EmptyControl { }
+	public class PortalConnection : EmptyControl { }
+	public class ProjectProperty : EmptyControl { }
+	public class Theme : EmptyControl { }
+	public class ViewSearchForm : EmptyControl { }
 }
