@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Xml;
 using Xunit;
 
@@ -135,6 +136,50 @@ namespace SharePointWorkflowServices.Tests
 				b.PostBack("lnkActionItem", null).PostBack(Item + "btnOK", null);
 				Assert.Contains("<docname>Plan.txt</docname>", Instance(site).SelectSingleNode("XmlField[@Name='AttachedDocuments']").InnerText);
 			}
+		}
+
+		static string ServerUrl(Browser b, string file)
+		{
+			return Regex.Match(b.Html, "ServerUrl=\"([^\"]*/" + file + ")\"").Groups[1].Value;
+		}
+
+		[Fact]
+		public void CheckOutAndInFromTheItemMenu()
+		{
+			Browser b = WorkItem(shared);
+			string url = ServerUrl(b, "Budget.txt");
+			b.PostBack("CheckOut", url);
+			Assert.Contains("Checked out to", b.Html);
+			Assert.Contains("UserDisp.aspx?ID=2\">John Doe</a>", b.Html);
+			b.PostBack("CheckIn", url);
+			Assert.DoesNotContain("UserDisp.aspx?ID=2\">John Doe</a>", b.Html);
+		}
+
+		[Fact]
+		public void RemoveAnAddedDocumentBeforeStarting()
+		{
+			using(SiteFixture site = new SiteFixture())
+			{
+				Browser b = StartPage(site, "Proposal.txt").PostBack("ClientPanels1$SubmitItem1$lnkAddDocument", null);
+				b.PostBack("ClientPanels1$AddDocument1$FolderFileView1$FilesListView1$lnkSaveAndClose", null, "ClientPanels1$AddDocument1$FolderFileView1$FilesListView1$CheckBox00001", "on");
+				Assert.Contains("Budget.txt", b.Html);
+				b.PostBack("RemoveFile", ServerUrl(b, "Budget.txt"));
+				Assert.DoesNotContain("Budget.txt", b.Html);
+				b.PostBack("ClientPanels1$SubmitItem1$NavButtons1$btnNext", null);
+				string attached = K2(site).SelectSingleNode("//ProcessInstance[@ID='3']/XmlField[@Name='AttachedDocuments']").InnerText;
+				Assert.Contains("<docname>Proposal.txt</docname>", attached);
+				Assert.DoesNotContain("Budget.txt", attached);
+			}
+		}
+
+		[Fact]
+		public void UploadADocument()
+		{
+			Browser b = WorkItem(shared).PostBack("ClientPanels1$General1$lnkAttachDocument", null);
+			b.PostBack("ClientPanels1$AddDocument1$FolderFileView1$FilesListView1$lnkUploadDocument", null);
+			b.PostFile("ClientPanels1$AddDocument1$FolderFileView1$FilesListView1$lnkUpload", null, "ClientPanels1$AddDocument1$FolderFileView1$FilesListView1$fileUpload", "<Memo/>");
+			Assert.Contains("upload.xml", b.Html);
+			Assert.Equal("<Memo/>", File.ReadAllText(Path.Combine(shared.Data, "sharepoint/files/sites/demo/Shared Documents/upload.xml")));
 		}
 
 		[Fact]

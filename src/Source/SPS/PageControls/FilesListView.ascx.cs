@@ -184,9 +184,9 @@ namespace SourceCode.SharePoint.UserControls
 		{
 			get 
 			{
-				if (_mySPList == null && _listID != Guid.Empty) 
+				if (_mySPList == null && ViewState["ListID"] != null) 
 				{
-					_mySPList = MySPWeb.Lists[_listID];
+					_mySPList = MySPWeb.Lists[(Guid)ViewState["ListID"]];
 				}
 				return _mySPList;
 			}
@@ -2204,7 +2204,9 @@ namespace SourceCode.SharePoint.UserControls
         
 			try 
 			{
-				UploadFile(fileUpload.Value, destUrl, chkOverwrite.Checked);
+				string srcUrl = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName, GetFileName(fileUpload.Value));
+				fileUpload.PostedFile.SaveAs(srcUrl);
+				UploadFile(srcUrl, destUrl, chkOverwrite.Checked);
 			}
 			catch(Exception Ex) 
 			{

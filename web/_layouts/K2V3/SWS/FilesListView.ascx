@@ -2,7 +2,20 @@
 <%@ Register TagPrefix="SharePoint" Namespace="Microsoft.SharePoint.WebControls" Assembly="Microsoft.SharePoint" %>
 <script language="javascript">
 function DispDocItemEx(a) { return true; }
-function OnItem(t) { }
+function OnItem(t) {
+	if (t.menu) return;
+	t.menu = document.createElement('div');
+	var url = t.getAttribute('ServerUrl');
+	function add(text, target) {
+		var a = document.createElement('a');
+		a.href = '#'; a.innerHTML = text + ' ';
+		a.onclick = function () { __doPostBack(target, url); return false; };
+		t.menu.appendChild(a);
+	}
+	if (t.getAttribute('COUId') == '') add('Check out', 'CheckOut'); else add('Check in', 'CheckIn');
+	<% if (ShowRemoveFiles) { %>add('<%= LabelRemoveDocument %>', 'RemoveFile');<% } %>
+	t.rows[0].cells[0].appendChild(t.menu);
+}
 function OnLink(a) { }
 function IMNRC(e) { }
 </script>
