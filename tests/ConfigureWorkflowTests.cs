@@ -87,6 +87,7 @@ namespace SharePointWorkflowServices.Tests
 			Assert.Equal("Document Approval", published.Attributes["Folio"].Value);
 			Assert.Contains("<Description>Revised</Description>", Field(published, "XmlField", "Configuration"));
 			Assert.Contains("<Title>Sign-off</Title>", Field(published, "XmlField", "Configuration"));
+			Assert.Contains("<Type>1</Type>", Field(published, "XmlField", "Configuration"));
 		}
 
 		[Fact]
@@ -134,7 +135,7 @@ namespace SharePointWorkflowServices.Tests
 			b.PostBack("Panels1$WorkflowMain1$lnkCreateNewWorkflow", null);
 			Assert.Contains("Please enter a workflow name.", b.Html);
 			b.PostBack("Panels1$WorkflowSettings1$NavButtons1$btnNext", null, "Panels1$WorkflowSettings1$txtName", "Bad*Name");
-			Assert.Contains("contains invalid characters.", b.Html);
+			Assert.Contains("Name contains invalid characters.", b.Html);
 			Assert.Contains("Panels1$WorkflowSettings1$txtName", b.Html);
 		}
 	}

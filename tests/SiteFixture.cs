@@ -183,7 +183,7 @@ namespace SharePointWorkflowServices.Tests
 			foreach(Match m in Regex.Matches(Html, "<select([^>]*)>(.*?)</select>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
 			{
 				string name = Attr(m.Groups[1].Value, "name");
-				Match opt = Regex.Match(m.Groups[2].Value, "<option[^>]*selected[^>]*>", RegexOptions.IgnoreCase);
+				Match opt = Regex.Match(m.Groups[2].Value, "<option[^>]*selected=\"selected\"[^>]*>", RegexOptions.IgnoreCase);
 				if(!opt.Success)
 					opt = Regex.Match(m.Groups[2].Value, "<option[^>]*>", RegexOptions.IgnoreCase);
 				if(name != null && opt.Success && m.Groups[1].Value.IndexOf("multiple") < 0 && m.Groups[1].Value.IndexOf(" disabled") < 0)

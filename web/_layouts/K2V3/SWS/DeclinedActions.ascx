@@ -19,8 +19,8 @@ function CheckEditActionSelected() { return CheckActionSelected('<%= NoActionSel
 function CheckRemoveItem() { return CheckActionSelected('<%= NoActionSelectedToRemove %>') && confirm('<%= ConfirmRemoveItem %>'); }
 </script>
 <SWS:PageDescription id="PageDescription1" runat="server"/>
-<h3><asp:Label id="ApprovedActions" runat="server"/></h3>
-<asp:Label id="ApprovedActionsInstuction" runat="server"/>
+<h3><asp:Label id="ApprovedActions" runat="server">Declined actions</asp:Label></h3>
+<asp:Label id="ApprovedActionsInstuction" runat="server">These actions run when the workflow is declined.</asp:Label>
 <asp:CustomValidator id="cvNeedAction" runat="server" Display="None"/>
 <asp:LinkButton id="lnkAddAction" runat="server">Add action</asp:LinkButton>
 <asp:Image id="Image3" runat="server"/><asp:LinkButton id="lnkEditSelectedAction" runat="server">Edit selected action</asp:LinkButton>

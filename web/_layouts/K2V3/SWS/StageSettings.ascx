@@ -33,18 +33,18 @@ function ConfirmUserRemoval() { return CheckUserSelected('<%= NoUsersSelectedToR
 <input type="hidden" id="hStageNames" runat="server"/>
 <asp:ValidationSummary id="ValidationSummary1" runat="server"/>
 <table>
-<tr><td><h3><asp:Label id="lblStageSettings" runat="server"/></h3><asp:Label id="lblStageSettingsInstructions" runat="server"/></td>
-<td><asp:Label id="lblName" runat="server"/> <asp:TextBox id="txtName" runat="server"/><br/>
-<asp:Label id="lblDescription" runat="server"/> <asp:TextBox id="txtStageDesc" runat="server" TextMode="MultiLine"/></td></tr>
-<tr><td><h3><asp:Label id="lblStageType" runat="server"/></h3><asp:Label id="lblStageTypeInstructions" runat="server"/></td>
+<tr><td><h3><asp:Label id="lblStageSettings" runat="server">Stage settings</asp:Label></h3><asp:Label id="lblStageSettingsInstructions" runat="server">Enter a name and a description for the stage.</asp:Label></td>
+<td><asp:Label id="lblName" runat="server">Name</asp:Label> <asp:TextBox id="txtName" runat="server"/><br/>
+<asp:Label id="lblDescription" runat="server">Description</asp:Label> <asp:TextBox id="txtStageDesc" runat="server" TextMode="MultiLine"/></td></tr>
+<tr><td><h3><asp:Label id="lblStageType" runat="server">Stage type</asp:Label></h3><asp:Label id="lblStageTypeInstructions" runat="server">Serial stages go to one user after another, parallel stages to all users at once.</asp:Label></td>
 <td><asp:RadioButton id="chbSerialStageType" runat="server" GroupName="StageType" Text="Serial"/> <asp:RadioButton id="chbParallelStageType" runat="server" GroupName="StageType" Text="Parallel"/></td></tr>
-<tr><td><h3><asp:Label id="lblStageEscalation" runat="server"/></h3><asp:Label id="lblStageEscalationInstructions" runat="server"/></td>
+<tr><td><h3><asp:Label id="lblStageEscalation" runat="server">Stage escalation</asp:Label></h3><asp:Label id="lblStageEscalationInstructions" runat="server">Set an escalation for this stage.</asp:Label></td>
 <td><asp:Label id="lblEscalationStatus" runat="server"/> <asp:LinkButton id="lnkStageEscalation" runat="server"/></td></tr>
-<tr><td><h3><asp:Label id="lblStageBusinessRules" runat="server"/></h3><asp:Label id="lblStageBusinessRulesInstructions" runat="server"/></td>
-<td><asp:Label id="lblApprovals" runat="server"/> <asp:DropDownList id="ddlApprovals" runat="server"/></td></tr>
+<tr><td><h3><asp:Label id="lblStageBusinessRules" runat="server">Business rules</asp:Label></h3><asp:Label id="lblStageBusinessRulesInstructions" runat="server">Select how many approvals the stage needs.</asp:Label></td>
+<td><asp:Label id="lblApprovals" runat="server">Approvals</asp:Label> <asp:DropDownList id="ddlApprovals" runat="server"/></td></tr>
 </table>
-<h3><asp:Label id="lblStageUsers" runat="server"/></h3>
-<asp:Label id="lblStageUsersInstructions" runat="server"/>
+<h3><asp:Label id="lblStageUsers" runat="server">Stage users</asp:Label></h3>
+<asp:Label id="lblStageUsersInstructions" runat="server">Add the users who approve this stage.</asp:Label>
 <div>
 <asp:Image id="imgAddusers" runat="server"/><asp:LinkButton id="lnkAddUsers" runat="server">Add users</asp:LinkButton>
 <asp:Image id="imgEditUser" runat="server"/><asp:LinkButton id="lnkEditSelectedUsers" runat="server">Edit selected users</asp:LinkButton>
