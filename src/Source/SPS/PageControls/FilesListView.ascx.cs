@@ -2207,6 +2207,7 @@ namespace SourceCode.SharePoint.UserControls
 				string srcUrl = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName, GetFileName(fileUpload.Value));
 				fileUpload.PostedFile.SaveAs(srcUrl);
 				UploadFile(srcUrl, destUrl, chkOverwrite.Checked);
+				Directory.Delete(Path.GetDirectoryName(srcUrl), true);
 			}
 			catch(Exception Ex) 
 			{
