@@ -67,12 +67,20 @@ namespace SharePointWorkflowServices
 		}
 		
 
-		public static void SetProcessFlow(SourceCode.K2ROM.Connection K2Cnn, int MainProcessId, SourceCode.ProcessFlow2005.Runtime.ProcessFlow PF, bool unlock)
+		public static void SetProcessFlow(SourceCode.K2ROM.Connection K2Cnn, int MainProcessId, SourceCode.ProcessFlow2005.Runtime.ProcessFlow PF, string lockId, bool unlock)
 		{
 			SourceCode.K2ROM.ProcessInstance PI = K2Cnn.OpenProcessInstance(MainProcessId);
 
 			PI.DataFields["ProcessFlow"].Value = PF.GetSerializedXML();
 			PI.Update();
+
+			if (unlock)
+			{
+				SourceCode.ProcessFlow2005.WebService.DBServices MySP_DB_Service = new SourceCode.ProcessFlow2005.WebService.DBServices();
+				MySP_DB_Service.Url = Common.GetDBServicesURL;
+				MySP_DB_Service.Credentials = System.Net.CredentialCache.DefaultCredentials;
+				MySP_DB_Service.UnlockProcessFlowObject(lockId);
+			}
 		}
 
 	}

@@ -260,7 +260,7 @@ namespace SourceCode.SharePoint.UserControls
 		private void FolderListView1_FolderSelected(string folderUrl,string listName)
 		{
 			Microsoft.SharePoint.SPSite site = Microsoft.SharePoint.WebControls.SPControl.GetContextSite(Context);
-			site.OpenWeb(WebTitle);
+			site.OpenWeb(WebTitle).Dispose();
 			lblFolderPath.Text = HttpUtility.HtmlEncode(folderUrl);
 			ShowInitial = false;
 			FilesListView1.ShowContextMenu = false;

@@ -77,7 +77,7 @@ namespace SourceCode.SharePoint.UserControls
 		{
 			get
 			{
-				if (_folderURL == null)
+				if (_folderURL.Length == 0 && ViewState["FolderURL"] != null)
 				{
 					_folderURL = ViewState["FolderURL"].ToString();
 				}
@@ -101,7 +101,7 @@ namespace SourceCode.SharePoint.UserControls
 					}
 					else
 					{
-						_mySPSite = SPControl.GetContextSite(HttpContext.Current);
+						_mySPSite = new Microsoft.SharePoint.SPSite(SPControl.GetContextSite(HttpContext.Current).Url);
 					}
 				}
 				return _mySPSite;

@@ -92,6 +92,9 @@ namespace SharePointWorkflowServices.ClientEventPages
 					SourceCode.SharePointWorkflowServicesWebObject.UCBase ucPage = (SourceCode.SharePointWorkflowServicesWebObject.UCBase)p.Controls[1];
 					ucPage.ucCWFData = this.ucCWFData;
 					ucPage.AttachedFiles = this.AttachedFiles;
+					ucPage.MoveNext -= new SourceCode.SharePointWorkflowServicesWebObject.UCBase.EventHandlerMoveNext(this.ucPage_MoveNext);
+					ucPage.SaveState -= new SourceCode.SharePointWorkflowServicesWebObject.UCBase.EventHandlerSaveState(ucPage_SaveState);
+					ucPage.InitPageTitle -= new SourceCode.SharePointWorkflowServicesWebObject.UCBase.EventHandlerInitPageTitle(ucPage_InitPageTitle);
 					ucPage.MoveNext += new SourceCode.SharePointWorkflowServicesWebObject.UCBase.EventHandlerMoveNext(this.ucPage_MoveNext);
 					ucPage.SaveState += new SourceCode.SharePointWorkflowServicesWebObject.UCBase.EventHandlerSaveState(ucPage_SaveState);
 					ucPage.InitPageTitle += new SourceCode.SharePointWorkflowServicesWebObject.UCBase.EventHandlerInitPageTitle(ucPage_InitPageTitle);
@@ -181,7 +184,7 @@ namespace SharePointWorkflowServices.ClientEventPages
 			db.Url = Common.GetDBServicesURL;
 			db.Credentials = System.Net.CredentialCache.DefaultCredentials;
 
-			if(sn=="")
+			if(sn==null || sn=="")
 			{
 				throw new Exception("No serial number");
 			}
@@ -251,6 +254,7 @@ namespace SharePointWorkflowServices.ClientEventPages
 					}
 					catch
 					{
+						throw;
 					}
 					finally
 					{

@@ -40,7 +40,7 @@ namespace SharePointWorkflowServices.UserControls {
 				}
 				catch (Exception ex) {
 					Common.WriteErrorToEventLog(ex.ToString(), 4);
-					throw ex;
+					throw;
 				}
 				if (doc == "") {
 					pnlNoComments.Visible = true;

@@ -217,11 +217,12 @@ namespace SharePointWorkflowServices
 				string SN = Request.QueryString["SN"];
 
 				//sn is required to continue
-				if( SN == "" )
+				if( SN == null || SN == "" )
 				{
 					ClientPanels1.ucCWFData = wpCWFData;
 					ClientPanels1.ErrorMsg = ConfigWFRM.GetString("ErrorNoSerialSupplied", ci);
 					ClientPanels1.SetActivePanel("pnlErrorPage");
+					return false;
 				}
 
 				//Get the config object for the workitem

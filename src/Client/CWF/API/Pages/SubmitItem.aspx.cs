@@ -336,7 +336,7 @@ namespace SharePointWorkflowServices.ClientEventPages{
 				else
 				{
 					pnlProcessList.Visible = true;
-					lstProcesses.SelectedIndex = lstProcesses.Items.IndexOf(lstProcesses.Items.FindByText(Request.QueryString["Process"].ToString()));
+					lstProcesses.SelectedIndex = lstProcesses.Items.IndexOf(lstProcesses.Items.FindByText(Request.QueryString["Process"]));
 
 					GetSelectedProcess();
 					pnlInformation.Visible = true;
