@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Web;
 using System.Xml;
 using Xunit;
 
@@ -137,6 +139,65 @@ namespace SharePointWorkflowServices.Tests
 			b.PostBack("Panels1$WorkflowSettings1$NavButtons1$btnNext", null, "Panels1$WorkflowSettings1$txtName", "Bad*Name");
 			Assert.Contains("Name contains invalid characters.", b.Html);
 			Assert.Contains("Panels1$WorkflowSettings1$txtName", b.Html);
+		}
+
+		/// <summary>
+		/// Replaces text in the SharePoint stand-in's store and returns the store as it was, for the test to put back.
+		/// </summary>
+		string ChangeStore(string from, string to)
+		{
+			string was = site.ReadData("sharepoint/site.xml");
+			Assert.Contains(from, was);
+			File.WriteAllText(Path.Combine(site.Data, "sharepoint/site.xml"), was.Replace(from, to));
+			return was;
+		}
+
+		[Fact]
+		public void QuickLaunchShowsStageTitleWithApostrophe()
+		{
+			Browser b = site.Browser(null).Get(Entry).PostBack("SaveWorkflow", "0");
+			string saved = b.Html.Replace("<Title>Review</Title>", "<Title>O'Brien's review</Title>");
+			b.Get(Entry).PostBack("Panels1$WorkflowMain1$lnkUploadWorkflow", null);
+			b.PostFile("Panels1$UploadWorkflow1$lnkSaveAndClose", null, "Panels1$UploadWorkflow1$fuWorkflowFile", saved);
+			Assert.Contains(">O'Brien's review</a>", b.Html);
+			Assert.DoesNotContain("'O'Brien", HttpUtility.HtmlDecode(b.Html));
+		}
+
+		[Fact]
+		public void SaveKeepsAccentedCharacters()
+		{
+			string was = ChangeStore("Review_x0020_and", "R\u00e9vision_x0020_and");
+			try
+			{
+				Browser b = site.Browser(null).Get(Entry).PostBack("SaveWorkflow", "0");
+				Assert.Contains("<Description>R\u00e9vision_x0020_and", b.Html);
+			}
+			finally
+			{
+				File.WriteAllText(Path.Combine(site.Data, "sharepoint/site.xml"), was);
+			}
+		}
+
+		[Fact]
+		public void EventUsedInTheLibraryIsNotOffered()
+		{
+			string was = ChangeStore("<EventType>Manual</EventType>", "<EventType>Update</EventType>");
+			try
+			{
+				Browser b = EditSeededWorkflow();
+				b.PostBack("Panels1$WorkflowSettings1$ddlTypes", null, "Panels1$WorkflowSettings1$ddlTypes", "The workflow starts when the selected event happens to a document.");
+				Assert.Contains(">Document added</option>", b.Html);
+				Assert.DoesNotContain(">Document changed</option>", b.Html);
+				string saved = b.Get(Entry).PostBack("SaveWorkflow", "0").Html.Replace("<Type>1</Type>", "<Type>0</Type>").Replace("<Event>Manual</Event>", "<Event>Insert</Event>");
+				b.Get(Entry).PostBack("Panels1$WorkflowMain1$lnkUploadWorkflow", null);
+				b.PostFile("Panels1$UploadWorkflow1$lnkSaveAndClose", null, "Panels1$UploadWorkflow1$fuWorkflowFile", saved);
+				Assert.Contains(">Document added</option>", b.Html);
+				Assert.DoesNotContain(">Document changed</option>", b.Html);
+			}
+			finally
+			{
+				File.WriteAllText(Path.Combine(site.Data, "sharepoint/site.xml"), was);
+			}
 		}
 	}
 }

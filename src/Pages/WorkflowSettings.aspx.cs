@@ -260,7 +260,7 @@ namespace SharePointWorkflowServices.Pages
 		private void InitCacheObject()
 		{
 			// cache the settings
-			this.Cache.Add(ucCWFData.myState["UniqueWFID"],WFSettings,null,DateTime.MaxValue,new TimeSpan(0,30,0),CacheItemPriority.Normal,null);
+			this.Cache.Insert(ucCWFData.myState["UniqueWFID"],WFSettings,null,DateTime.MaxValue,new TimeSpan(0,30,0),CacheItemPriority.Normal,null);
 		}
 
 		private void LoadAll()
@@ -456,7 +456,7 @@ namespace SharePointWorkflowServices.Pages
 									else
 									{
 										//Remove item corresponding to typeEvent
-										ddlEvents.Items.Remove(new ListItem(typeEvent, typeEvent.Replace("-", "").Replace(" ", "")));
+										ddlEvents.Items.Remove(new ListItem(ConfigWFRM.GetString(typeEvent.Replace("-", "").Replace(" ", ""),ci), typeEvent.Replace("-", "").Replace(" ", "")));
 										break;
 									}
 								}
@@ -469,7 +469,7 @@ namespace SharePointWorkflowServices.Pages
                                         && eventsListItem["EventType"].ToString() != ucCWFData.WFConfig.Settings.Event)
                                     {
                                         //Remove item corresponding to typeEvent
-                                        ddlEvents.Items.Remove(new ListItem(typeEvent, typeEvent.Replace("-", "").Replace(" ", "")));
+                                        ddlEvents.Items.Remove(new ListItem(ConfigWFRM.GetString(typeEvent.Replace("-", "").Replace(" ", ""),ci), typeEvent.Replace("-", "").Replace(" ", "")));
                                         break;
                                     }
                                 }

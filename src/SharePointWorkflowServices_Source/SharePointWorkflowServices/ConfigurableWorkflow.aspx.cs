@@ -119,6 +119,10 @@ namespace SharePointWorkflowServices {
                     Panels1.SetActivePanel(wpCWFData.ucPage);
                 }
 			}
+			catch(System.Threading.ThreadAbortException)
+			{
+				throw;
+			}
 			catch(Exception ex)
 			{
                 wpCWFData.myState["ErrorMsg"] = ConfigWFRM.GetString("ErrorOpeningConfigPage", ci);
@@ -434,7 +438,7 @@ namespace SharePointWorkflowServices {
             LinkButton lnkStage = (LinkButton) e.Item.FindControl("lnkStage");
 
             lnkStage.Attributes.Add("onclick", "window.status=''; return CheckPageInfo();");
-            lnkStage.Attributes.Add("onMouseOver", "window.status='" + DataBinder.Eval(e.Item.DataItem, "Title") + "'; return true;");
+            lnkStage.Attributes.Add("onMouseOver", "window.status='" + SPEncode.ScriptEncode(Convert.ToString(DataBinder.Eval(e.Item.DataItem, "Title"))) + "'; return true;");
             lnkStage.Attributes.Add("onMouseOut", "window.status=''; return true;");
             lnkStage.Attributes.Add("onFocus", "window.status=''; return true;");
             lnkStage.Attributes.Add("onContextMenu", "return false;");
@@ -445,7 +449,7 @@ namespace SharePointWorkflowServices {
             LinkButton lnkApprovedAction = (LinkButton) e.Item.FindControl("lnkApprovedAction");
 
             lnkApprovedAction.Attributes.Add("onclick", "window.status=''; return CheckPageInfo();");
-            lnkApprovedAction.Attributes.Add("onMouseOver", "window.status='" + DataBinder.Eval(e.Item.DataItem, "Title") + "'; return true;");
+            lnkApprovedAction.Attributes.Add("onMouseOver", "window.status='" + SPEncode.ScriptEncode(Convert.ToString(DataBinder.Eval(e.Item.DataItem, "Title"))) + "'; return true;");
             lnkApprovedAction.Attributes.Add("onMouseOut", "window.status=''; return true;");
             lnkApprovedAction.Attributes.Add("onContextMenu", "return false;");
         }
@@ -455,7 +459,7 @@ namespace SharePointWorkflowServices {
             LinkButton lnkDeclinedAction = (LinkButton) e.Item.FindControl("lnkDeclinedAction");
 
             lnkDeclinedAction.Attributes.Add("onclick", "window.status=''; return CheckPageInfo();");
-            lnkDeclinedAction.Attributes.Add("onMouseOver", "window.status='" + DataBinder.Eval(e.Item.DataItem, "Title") + "'; return true;");
+            lnkDeclinedAction.Attributes.Add("onMouseOver", "window.status='" + SPEncode.ScriptEncode(Convert.ToString(DataBinder.Eval(e.Item.DataItem, "Title"))) + "'; return true;");
             lnkDeclinedAction.Attributes.Add("onMouseOut", "window.status=''; return true;");
             lnkDeclinedAction.Attributes.Add("onContextMenu", "return false;");
         }

@@ -68,7 +68,7 @@ namespace SharePointWorkflowServices.Pages
 				{
 					byte[] data = new byte[fuWorkflowFile.PostedFile.InputStream.Length];
 					fuWorkflowFile.PostedFile.InputStream.Read(data, 0, System.Convert.ToInt32(fuWorkflowFile.PostedFile.InputStream.Length));
-					string sConfig = System.Text.Encoding.ASCII.GetString(data);
+					string sConfig = System.Text.Encoding.UTF8.GetString(data);
 
 					try
 					{

@@ -143,7 +143,7 @@ namespace SharePointWorkflowServices.Pages
 		private void InitCacheObject()
 		{
 			// Create the Stage object and add it to the cache Object
-			Cache.Add(ucCWFData.myState["UniqueID"], EditStage, null, 
+			Cache.Insert(ucCWFData.myState["UniqueID"], EditStage, null, 
 				DateTime.MaxValue,
 				new System.TimeSpan(0,0,30,0,0), System.Web.Caching.CacheItemPriority.Normal, null);
 		}
@@ -360,7 +360,7 @@ namespace SharePointWorkflowServices.Pages
 		{
             foreach (Stage gs in ucCWFData.WFConfig.Stages)
             {
-                if (gs.Title != EditStage.Title && gs.Title == txtName.Text)
+                if (gs.Number != EditStage.Number && gs.Title == txtName.Text)
                 {
                     string strScript = DuplicateNames;
                     Page.RegisterClientScriptBlock("", "<script language='javascript'>alert('" + strScript + "');</script>");

@@ -119,7 +119,7 @@ namespace SharePointWorkflowServices.Pages
 				return _doc;
 			}
 			
-			set{ this.ViewState["users"]=value; }
+			set{ _doc = value; this.ViewState["users"]=value; }
 		}
 
 		

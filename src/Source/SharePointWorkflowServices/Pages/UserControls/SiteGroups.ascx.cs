@@ -118,8 +118,11 @@ namespace SharePointWorkflowServices.UserControls
 								textPermissions = textPermissions + ConfigWFRM.GetString("chk" + permissionNode.Attributes["Name"].InnerText, ci) + ", ";
 							}
 
-							textPermissions = textPermissions.Substring(0, textPermissions.Length - 2);
-							permissionsCell.Text = textPermissions;
+							if (textPermissions.Length > 0)
+							{
+								textPermissions = textPermissions.Substring(0, textPermissions.Length - 2);
+								permissionsCell.Text = textPermissions;
+							}
 							tblRow.Cells.Add(permissionsCell);
 						}
 					}

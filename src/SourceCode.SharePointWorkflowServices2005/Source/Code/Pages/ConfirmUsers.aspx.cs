@@ -239,7 +239,7 @@ namespace SharePointWorkflowServices.Pages
 			//Create an instance of the Stage
 			SourceCode.SharePointWorkflowServices2005.ConfigObject.Stage EditStage = this.EditStage;
 
-			int orderNumber = 0;
+			int orderNumber = (EditStage.DestinationObjects == null) ? 0 : EditStage.DestinationObjects.Count;
 			if(EditStage.DestinationObjects == null)
 			{
 				EditStage.DestinationObjects = new SourceCode.SharePointWorkflowServices2005.ConfigObject.DestObjectCollection();

@@ -190,6 +190,10 @@ namespace SharePointWorkflowServices.Pages
                     }
 
                 }
+                catch (System.Threading.ThreadAbortException)
+                {
+                    throw;
+                }
                 catch (Exception err)
                 {
                     ucCWFData.myState["ErrorMsg"] = ConfigWFRM.GetString("ErrorOpeningConfigPage", ci);
@@ -485,8 +489,8 @@ namespace SharePointWorkflowServices.Pages
                         Response.ContentType = "application/octet-stream";
                         Response.AddHeader("Content-Disposition", "attachment; filename=\"" + config.Settings.Title + ".xml\"");
                         string xmlstream = config.getSerializedXML();
-                        System.Text.ASCIIEncoding ascii = new System.Text.ASCIIEncoding();
-                        byte[] contents = ascii.GetBytes(xmlstream);
+                        System.Text.UTF8Encoding utf8 = new System.Text.UTF8Encoding();
+                        byte[] contents = utf8.GetBytes(xmlstream);
                         Response.BinaryWrite(contents);
                         Response.Flush(); Response.SuppressContent = true;
                     }
@@ -515,6 +519,10 @@ namespace SharePointWorkflowServices.Pages
                     Common.RemoveWorkflow(config);
 
                     Response.Redirect(spWeb.Url + "/_layouts/K2V3/SWS/ConfigureWorkflow.aspx?List={" + spList.ID.ToString().ToUpper() + "}&Folder=" + spFolder.Url);
+                }
+                catch (System.Threading.ThreadAbortException)
+                {
+                    throw;
                 }
                 catch (Exception ex)
                 {
