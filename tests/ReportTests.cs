@@ -74,6 +74,61 @@ namespace SharePointWorkflowServices.Tests
 			Assert.Contains("John Doe", Users(b).Html);
 			Assert.Contains("Declined actions", b.PostBack("lnkActions", "2").Html);
 			Assert.Contains("Budget.txt", b.PostBack("lnkAttachedDocs", "2").Html);
+			Assert.Contains(">Back to Process instances</a>", b.Html);
+		}
+
+		[Fact]
+		public void StageUsersEscapeTheGroupNameInTheirScript()
+		{
+			XmlDocument k2 = new XmlDocument();
+			k2.LoadXml(site.ReadData("k2.xml"));
+			XmlNode flow = k2.SelectSingleNode("//ProcessFlow[@ID='2']");
+			flow.InnerText = flow.InnerText.Replace("<Property Name=\"CN\">jdoe", "<Property Name=\"GroupName\">O'Brien's group</Property><Property Name=\"CN\">jdoe");
+			k2.Save(Path.Combine(site.Data, "k2.xml"));
+			Browser b = FileReport("Budget.txt").PostBack("FileReportsPanel1$FileProcessOverview1$lnkStagesOverview", null);
+			Assert.Contains("UsersForStage1_O\\u0027Brien\\u0027s group&#39;)", Users(b).Html);
+		}
+
+		/// <summary>
+		/// Copies seeded instance of as id, on Proposal.txt and without its field named without.
+		/// </summary>
+		void Clone(string of, string id, string without)
+		{
+			XmlDocument k2 = new XmlDocument();
+			k2.LoadXml(site.ReadData("k2.xml"));
+			XmlElement e = (XmlElement)k2.SelectSingleNode("//ProcessInstance[@ID='" + of + "']").CloneNode(true);
+			e.SetAttribute("ID", id);
+			e.RemoveChild(e.SelectSingleNode("*[@Name='" + without + "']"));
+			e.InnerXml = e.InnerXml.Replace("Budget.txt", "Proposal.txt");
+			k2.SelectSingleNode("//ProcessInstances").AppendChild(e);
+			k2.Save(Path.Combine(site.Data, "k2.xml"));
+		}
+
+		/// <summary>
+		/// The file report of Proposal.txt, its report data listing the instances ids ("1 2").
+		/// </summary>
+		Browser ProposalReport(string ids)
+		{
+			string path = Path.Combine(site.Data, "sharepoint/site.xml");
+			XmlDocument sp = new XmlDocument();
+			sp.Load(path);
+			XmlElement item = (XmlElement)sp.SelectSingleNode("//Item[@File='Shared Documents/Proposal.txt']");
+			if(item["K2WorkflowReport"] == null)
+				item.AppendChild(sp.CreateElement("K2WorkflowReport"));
+			item["K2WorkflowReport"].InnerText = "<Procs><Proc Name=\"Document Approval\" FilterServiceURL=\"\"><ProcInst>" + ids.Replace(" ", "</ProcInst><ProcInst>") + "</ProcInst></Proc></Procs>";
+			sp.Save(path);
+			return FileReport("Proposal.txt");
+		}
+
+		[Fact]
+		public void FileReportShowsWhatFailsAndKeepsTheOtherInstances()
+		{
+			Clone("2", "91", "Configuration");
+			Clone("2", "92", "MainProcessId");
+			Clone("1", "93", "MainProcessId");
+			Assert.Contains("There is an error in XML document", ProposalReport("91").Html);
+			Assert.Contains("Input string was not in a correct format", ProposalReport("92 1").Html);
+			Assert.Contains("<td>1</td><td>Document Approval</td>", ProposalReport("93 1").Html);
 		}
 
 		[Fact]

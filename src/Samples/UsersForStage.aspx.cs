@@ -226,7 +226,7 @@ namespace SharePointWorkflowServices.Reports
 					
 						string uniqueid = this.UniqueID.Replace(":", "_");
 						img.Attributes.Add("style", "CURSOR: hand;");
-						img.Attributes.Add("onClick", "ShowDetails('" + uniqueid + "_" + member.Group + "')");
+						img.Attributes.Add("onClick", "ShowDetails('" + Microsoft.SharePoint.Utilities.SPEncode.ScriptEncode(uniqueid + "_" + member.Group) + "')");
 
 						tc.Controls.Add(img);
 						tc.CssClass = "ms-vb";
@@ -249,7 +249,7 @@ namespace SharePointWorkflowServices.Reports
 						cellUsersFor.ColumnSpan = 6;
 
 						tblUsersFor = new Table();
-						tblUsersFor.ID = member.Group;
+						tblUsersFor.ID = HttpUtility.HtmlAttributeEncode(member.Group);
 						tblUsersFor.CellPadding = 0;
 						tblUsersFor.CellSpacing = 0;
 						tblUsersFor.Width = Unit.Parse("100%");

@@ -28,7 +28,6 @@ namespace SharePointWorkflowServices.Reports
 		
 		private void Page_Load(object sender, System.EventArgs e)
 		{
-			SetupControls();
 		}
 		// Override the OnPreRender Method to be sure of setting the controls to the correct scheme
 		protected override void OnPreRender(EventArgs e)

@@ -328,7 +328,7 @@ namespace SharePointWorkflowServices.Reports
 								{
 									//Filename is not an appropriate way of matching. 
 									//A unique id for the file retrieved from K2 would be better.
-									if(file.FileName == AttachedFiles[0].FileName)
+									if(file.FileName == SelectedFile.FileName)
 									{
 										attachedFile = file;
 										break;
@@ -389,6 +389,12 @@ namespace SharePointWorkflowServices.Reports
 									cp.k2Process = k2Process;
 									CompletedProcs.Add(cp);
 								}
+								else
+								{
+									cvPageErrors.ErrorMessage = ex.Message;
+									cvPageErrors.Text = ex.Message;
+									cvPageErrors.IsValid = false;
+								}
 							}// end catch							
 						}// end if(_procInstID!=prevProcInstID)
 					}//end foreach
@@ -435,9 +441,9 @@ namespace SharePointWorkflowServices.Reports
 		{
 			// Get the filterservices object
 			CompletedProc cp = null;
-			try
+			foreach(CompletedProc cprocs in CompletedProcs)
 			{
-				foreach(CompletedProc cprocs in CompletedProcs)
+				try
 				{
 					cp = cprocs;
 					SharePointWorkflowServices.FilterService.FilterService fs = new SharePointWorkflowServices.FilterService.FilterService();
@@ -500,9 +506,12 @@ namespace SharePointWorkflowServices.Reports
 						UpdateDataSet(dr, cp.k2Process, status, mainWorkflowName);
 					}
 				}
-			}
-			catch
-			{
+				catch(Exception ex)
+				{
+					cvPageErrors.ErrorMessage = ex.Message;
+					cvPageErrors.Text = ex.Message;
+					cvPageErrors.IsValid = false;
+				}
 			}
 		}
 		/// <summary>
@@ -615,6 +624,10 @@ namespace SharePointWorkflowServices.Reports
 					{
 						// Get completed process date from filterservice because process instance no longer exists
 						GetCompletedProcessData(procInstId);
+					}
+					else if(workItemstatus != "No Rights")
+					{
+						throw;
 					}
 				}
 				finally
