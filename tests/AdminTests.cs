@@ -42,6 +42,46 @@ namespace SharePointWorkflowServices.Tests
 
 			Browser jdoe = site.Browser("DEMO\\jdoe").Get(configure);
 			Assert.Contains("return NoCreatePermission();", jdoe.Html);
+			string reports = "WorkflowReport.aspx?List=" + SiteFixture.ListId + "&Folder=Shared%20Documents";
+			Assert.DoesNotContain("reqacc.aspx", jdoe.Get(site.Url(reports + "&File=Shared%20Documents/Budget.txt")).Url);
+			Assert.Contains("reqacc.aspx", jdoe.Get(site.Url("Folder" + reports)).Url);
+		}
+
+		[Fact]
+		public void FailedSaveStaysOnThePermissions()
+		{
+			Browser b = Open("lnkManageRoles").PostBack(Panels + "ManageRoles1$lnkEditSiteGroups", null,
+				Panels + "ManageRoles1$SiteGroups1$CheckBox_1", "on", Panels + "ManageRoles1$SiteGroups1$CheckBox_2", "on");
+			string k2 = Path.Combine(site.Data, "k2.xml");
+			File.Move(k2, k2 + ".away");
+			try
+			{
+				b.PostBack(Panels + "EditRoles1$NavButtons1$btnNext", null, Panels + "EditRoles1$chkEdit", "on");
+			}
+			finally
+			{
+				File.Move(k2 + ".away", k2);
+			}
+			Assert.Contains(Panels + "EditRoles1$NavButtons1$btnNext", b.Html);
+		}
+
+		[Fact]
+		public void DirectoryFailureIsReported()
+		{
+			// DEMO\jdo is in no site group and not in the directory; its name is the start of jdoe's.
+			string store = Path.Combine(site.Data, "sharepoint/site.xml"), seed = File.ReadAllText(store);
+			File.WriteAllText(store, seed.Replace("<Role ID=\"1073741829\"",
+				"<User ID=\"4\" LoginName=\"DEMO\\Approvers\" Name=\"Approvers\" Email=\"\" IsSiteAdmin=\"False\" IsDomainGroup=\"True\" /><Role ID=\"1073741829\""));
+			Browser b;
+			try
+			{
+				b = site.Browser("DEMO\\jdo").Get(site.Url("SWSAdministration.aspx"));
+			}
+			finally
+			{
+				File.WriteAllText(store, seed);
+			}
+			Assert.Contains("Failed to load the permissions.", b.Html);
 		}
 
 		[Fact]

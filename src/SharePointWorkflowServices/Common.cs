@@ -78,7 +78,7 @@ namespace SharePointWorkflowServices
 
 		public const int FailedToOpenClientEvent = 5;
 
-		public const int WorkflowPublished = 5;
+		public const int WorkflowPublished = 6;
 		#endregion eventIDs
 
 		#region Error Events
@@ -294,6 +294,7 @@ namespace SharePointWorkflowServices
 			}
 			catch
 			{
+				SecurityHelper.Undo();
 				throw;
 			}
 		}
@@ -326,6 +327,10 @@ namespace SharePointWorkflowServices
 						if (searchTemp.ToUpper() == temp.GetValue(0).ToString().ToUpper())
 						{
 							ds.Filter = "(&(samAccountName=" + EscapeLdapFilterValue(FQN.Substring(FQN.LastIndexOf(@"\") + 1)) + "))";
+						}
+						else
+						{
+							throw new Exception("User not found");
 						}
 					}
 				}
@@ -433,7 +438,7 @@ namespace SharePointWorkflowServices
 
 				xmlDoc.Load(AppDomain.CurrentDomain.BaseDirectory + "\\Resources\\K2Config.xml");
 
-				spServers = xmlDoc.SelectSingleNode("SPServers");
+				spServers = xmlDoc.SelectSingleNode("//SPServers");
 				foreach (XmlNode spServerNode in spServers.ChildNodes)
 				{
 					if (spServerNode.Attributes["Name"].InnerText == name)
@@ -446,6 +451,7 @@ namespace SharePointWorkflowServices
 			}
 			catch
 			{
+				throw;
 			}
 		}
 
@@ -570,12 +576,13 @@ namespace SharePointWorkflowServices
 						depth++;
 						lc.AddRange(GetSubSiteList(web, depth));
 						siteCount = siteCount + GetSubSiteList(web, depth).GetLength(0);
+						depth--;
 					}
 				}
 			}
 			catch (Exception ex)
 			{
-				if (ex.Message.IndexOf("access is denied") > -1)
+				if (ex.Message.ToLower().IndexOf("access is denied") > -1)
 				{
 					throw new Exception(ex.Message, ex.InnerException);
 				}
@@ -671,6 +678,7 @@ namespace SharePointWorkflowServices
 						depth++;
 						lc.AddRange(GetSubFoldersList(subFolder, depth));
 						libCount = libCount + GetSubFoldersList(subFolder, depth).GetLength(0);
+						depth--;
 					}
 
 				}

@@ -28,11 +28,11 @@ namespace SharePointWorkflowServices
 			System.IComparable yValue = (System.IComparable)y.GetType().GetMethod(sortMethodName).Invoke(y, null);
 			if (sortOrder != null && sortOrder.ToUpper().Equals("ASC"))
 			{
-					return xValue.CompareTo(yValue);
+					return System.Collections.Comparer.Default.Compare(xValue, yValue);
 			}
 			else
 			{
-				return yValue.CompareTo(xValue);
+				return System.Collections.Comparer.Default.Compare(yValue, xValue);
 			}
 		}
 	}

@@ -102,6 +102,10 @@ namespace SharePointWorkflowServices
 			{
 				throw;
 			}
+			finally
+			{
+				services.Dispose();
+			}
 		}
 			
 		internal static string GetRolesAndPermissions(string siteGUID)
@@ -274,7 +278,7 @@ namespace SharePointWorkflowServices
 					case 8: //ViewParticipate
 						if(!permissionList.Contains(PermissionTypes.ViewParticipate))
 						{
-							permissionList.Add(PermissionTypes.View);
+							permissionList.Add(PermissionTypes.ViewParticipate);
 						}
 						break;
 					case 9: //Admin
@@ -385,6 +389,7 @@ namespace SharePointWorkflowServices
 			catch(Exception ex)
 			{
 				string err = ex.Message;
+				throw;
 			}
 			return loginUserName;
 		}
@@ -409,6 +414,8 @@ namespace SharePointWorkflowServices
 
 			ds.PropertiesToLoad.Add("member");
 			SearchResult result = ds.FindOne();
+			ds.SearchRoot.Dispose();
+			ds.Dispose();
 
 			ArrayList groupUsers = new ArrayList();
 
@@ -437,17 +444,21 @@ namespace SharePointWorkflowServices
 
 			//Match the group name on the sAMAccountName attribute, as this will contain the
 			//(legacy windows 2000) user name.
-			ds.Filter = "(&(objectClass=user)(samAccountName="+EscapeLdapFilterValue(strAccountName)+"*))";
+			ds.Filter = "(&(objectClass=user)(samAccountName="+EscapeLdapFilterValue(strAccountName)+"))";
 
 			SearchResult result = ds.FindOne();
+			ds.SearchRoot.Dispose();
+			ds.Dispose();
 			if(result == null)
 			{
 				throw new ObjectNotFoundException("User/Group not found");
 			}
 			else
 			{
-				DirectoryEntry resultEntry = result.GetDirectoryEntry();
-				return resultEntry.Path.Replace("LDAP://","");
+				using(DirectoryEntry resultEntry = result.GetDirectoryEntry())
+				{
+					return resultEntry.Path.Replace("LDAP://","");
+				}
 			}
 		}
 

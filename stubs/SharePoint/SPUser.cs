@@ -76,7 +76,7 @@ namespace Microsoft.SharePoint
 					copy.SetAttribute("Email", user.GetAttribute("Email"));
 					copy.SetAttribute("Notes", "");
 					copy.SetAttribute("IsSiteAdmin", user.GetAttribute("IsSiteAdmin"));
-					copy.SetAttribute("IsDomainGroup", "False");
+					copy.SetAttribute("IsDomainGroup", user.GetAttribute("IsDomainGroup") == "True" ? "True" : "False");
 				}
 				return users.OuterXml;
 			}

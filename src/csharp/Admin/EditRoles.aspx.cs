@@ -182,7 +182,8 @@ namespace SharePointWorkflowServices.Admin
 				}
 				case UCBase.NavButton.Next:
 				{
-					SaveRolesPermissions();
+					if(SaveRolesPermissions() == false)
+						return;
 					pagePath = "pnlManageRoles";
 					break;
 				}
@@ -201,7 +202,7 @@ namespace SharePointWorkflowServices.Admin
 		#endregion
 
         #region SaveRolesPermissions
-        private void SaveRolesPermissions()
+        private bool SaveRolesPermissions()
         {
             try
             {
@@ -227,11 +228,14 @@ namespace SharePointWorkflowServices.Admin
                     filterPermissions += "9,";
 
                 SecurityHelper.UpdateRolesPermissions(spWeb.ID.ToString(), this.ucCWFData.myState["SelectedSiteGroups"], filterPermissions);
+                return true;
             }
             catch(System.Exception x)
             {
                 Response.Write(x.Message);
             }
+
+            return false;
         }
         #endregion
 

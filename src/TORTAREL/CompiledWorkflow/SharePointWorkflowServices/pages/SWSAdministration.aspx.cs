@@ -44,7 +44,7 @@ namespace SharePointWorkflowServices
             base.OnLoad(e);
 			if(!spWeb.ServerRelativeUrl.StartsWith("/sites/"))
 			{
-				Page.RegisterClientScriptBlock("",@"<script language=javascript>alert('" + ConfigWFRM.GetString("ErrorMySiteNotSupported",ci) + "');window.navigate('" + SPEncode.ScriptEncode(Request.UrlReferrer.PathAndQuery) + "');</script>");
+				Page.RegisterClientScriptBlock("",@"<script language=javascript>alert('" + ConfigWFRM.GetString("ErrorMySiteNotSupported",ci) + "');window.navigate('" + SPEncode.ScriptEncode(Request.UrlReferrer != null ? Request.UrlReferrer.PathAndQuery : spWeb.Url) + "');</script>");
 			}
 			if(wpCWFData.myState["PageBaseError"] != null && wpCWFData.myState["PageBaseError"].Length > 0)
 			{
@@ -74,6 +74,10 @@ namespace SharePointWorkflowServices
 						tempurl += "/";
                     Response.Redirect(tempurl + "_layouts/1033/reqacc.aspx?type=web");
 				}
+			}
+			catch(System.Threading.ThreadAbortException)
+			{
+				throw;
 			}
 			catch(Exception ex)
 			{
