@@ -5,6 +5,47 @@ using Xunit;
 namespace SharePointWorkflowServices.Tests
 {
 	/// <summary>
+	/// A site whose workflow actions may each be added once.
+	/// </summary>
+	public class SingleActionsSiteFixture : SiteFixture
+	{
+		public SingleActionsSiteFixture()
+		{
+			string actions = System.IO.Path.Combine(Web, "Resources/WorkflowActions.xml");
+			System.IO.File.WriteAllText(actions, System.IO.File.ReadAllText(actions).Replace("AllowMultiple=\"true\"", "AllowMultiple=\"false\""));
+		}
+	}
+
+	/// <summary>
+	/// Configure a workflow where no action may be added twice.
+	/// </summary>
+	public class ConfigureWorkflowSingleActionsTests : IClassFixture<SingleActionsSiteFixture>
+	{
+		readonly SiteFixture site;
+
+		public ConfigureWorkflowSingleActionsTests(SingleActionsSiteFixture site)
+		{
+			this.site = site;
+		}
+
+		[Fact]
+		public void AddActionWhenAllAreAdded()
+		{
+			Browser b = site.Browser(null).Get(site.Url("ConfigureWorkflow.aspx?List=" + SiteFixture.ListId + "&Folder=Shared%20Documents"));
+			b.PostBack("Panels1$WorkflowMain1$rptProcesses$ctl01$lnkEditItem", null).PostBack("lnkApprovedActions", null);
+			b.PostBack("Panels1$ApprovedActions1$lnkAddAction", null);
+			b.PostBack("Panels1$AddAction1$NavButtons1$btnNext", null, "Panels1$AddAction1$ddlActions", "Copies or moves the document to another document library.");
+			b.PostBack("Panels1$CopyDocument1$NavButtons1$btnNext", null, "Panels1$CopyDocument1$ddlDocumentLib", "Shared Documents/Projects");
+			b.PostBack("Panels1$ApprovedActions1$lnkAddAction", null);
+			b.PostBack("Panels1$AddAction1$NavButtons1$btnNext", null, "Panels1$AddAction1$ddlActions", "Deletes the source document.");
+			b.PostBack("Panels1$DeleteSourceDocument1$NavButtons1$btnNext", null, "Panels1$DeleteSourceDocument1$DeleteOption", "rbDeleteSourceOnly");
+			b.PostBack("Panels1$ApprovedActions1$lnkAddAction", null);
+			Assert.Equal(200, b.Status);
+			Assert.Contains("Panels1$AddAction1$NavButtons1$btnCancel", b.Html);
+		}
+	}
+
+	/// <summary>
 	/// Configure a workflow on the library from ConfigureWorkflow.aspx: create, preview the flow, publish, edit, delete.
 	/// </summary>
 	public class ConfigureWorkflowTests : IClassFixture<SiteFixture>
@@ -119,6 +160,32 @@ namespace SharePointWorkflowServices.Tests
 			XmlNode removed = LastWizardInstance();
 			Assert.Equal("Remove", Field(removed, "DataField", "Action"));
 			Assert.Equal("Remove process: Document Approval", removed.Attributes["Folio"].Value);
+		}
+
+		[Fact]
+		public void EscalationNameBoxRunsTheCheck()
+		{
+			Browser b = EditSeededWorkflow().PostBack("Panels1$WorkflowSettings1$lnkEscalations", null);
+			Assert.Matches("<input[^>]*txtEName[^>]*onchange=\"Initialize\\(\\);\"", b.Html);
+		}
+
+		[Fact]
+		public void CopyDocumentShowsWhyNoSiteIsListed()
+		{
+			string k2 = System.IO.Path.Combine(site.Data, "k2.xml"), was = site.ReadData("k2.xml");
+			System.IO.File.WriteAllText(k2, was.Replace("SiteGroup Name=\"Contributor\" Permissions=\"6,7,8\"", "SiteGroup Name=\"Contributor\" Permissions=\"2,6,7,8\""));
+			try
+			{
+				Browser b = site.Browser("DEMO\\jdoe").Get(Entry).PostBack("Panels1$WorkflowMain1$rptProcesses$ctl01$lnkEditItem", null);
+				b.PostBack("lnkApprovedActions", null).PostBack("Panels1$ApprovedActions1$lnkAddAction", null);
+				b.PostBack("Panels1$AddAction1$NavButtons1$btnNext", null, "Panels1$AddAction1$ddlActions", "Copies or moves the document to another document library.");
+				Assert.Matches("cvSPServerError[^>]*>[^<]+</span>", b.Html);
+				Assert.DoesNotContain("Object reference", b.Html);
+			}
+			finally
+			{
+				System.IO.File.WriteAllText(k2, was);
+			}
 		}
 
 		[Fact]

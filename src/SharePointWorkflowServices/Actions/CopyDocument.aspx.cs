@@ -185,8 +185,9 @@ namespace SharePointWorkflowServices.Actions
 					if(ddlSPServers.Items.Count == 1)
 					{
 						FillSiteList(ddlSPServers.SelectedItem.Value);
-						ddlSites.Items.FindByValue(spWeb.ServerRelativeUrl).Selected = true;
-						FillDocumentsList(ddlSPServers.SelectedItem.Value, ddlSites.SelectedItem.Value);
+						ddlSites.SelectedIndex = ddlSites.Items.IndexOf(ddlSites.Items.FindByValue(spWeb.ServerRelativeUrl));
+						if(ddlSites.SelectedIndex > 0)
+							FillDocumentsList(ddlSPServers.SelectedItem.Value, ddlSites.SelectedItem.Value);
 					}
                     
 					ucCWFData.myState["ActionFirstLoad"] = "false";	
@@ -296,7 +297,7 @@ namespace SharePointWorkflowServices.Actions
                 ddlSites.Items.Add(new ListItem(ConfigWFRM.GetString("LabelSelectItem", ci), "-1"));
                 ddlSites.Items.AddRange(Common.GetSiteList(ddlSPServers.SelectedValue));
 
-                if(ddlSites.Items.Count == 0) {ddlSites.Items.Add("No sites found!");}
+                if(ddlSites.Items.Count == 1) {ddlSites.Items.Add("No sites found!");}
 
 				
             }
@@ -306,7 +307,7 @@ namespace SharePointWorkflowServices.Actions
                 				
 				if(ex.Message.ToLower().IndexOf("access is denied") > -1)
 				{
-					ddlDocumentLib.Items[0].Text = "Access Denied - No Data Retrieved";
+					ddlSites.Items[0].Text = "Access Denied - No Data Retrieved";
 					_error = ConfigWFRM.GetString("ErrorAccessDenied", ci);
 				}
 
@@ -344,7 +345,7 @@ namespace SharePointWorkflowServices.Actions
                 }
 
                 
-				if(ddlDocumentLib.Items.Count == 0)
+				if(ddlDocumentLib.Items.Count == 1)
 				{				
 					if(!this.Page.IsClientScriptBlockRegistered("NoDocLibsToDisplay"))
 					{	
@@ -435,8 +436,13 @@ namespace SharePointWorkflowServices.Actions
             }
             finally
             {
-                mySite.Close();
-                mySite.Dispose();
+                if(myWeb != null)
+                    myWeb.Dispose();
+                if(mySite != null)
+                {
+                    mySite.Close();
+                    mySite.Dispose();
+                }
             }
 
             return docLib.getXML();
@@ -444,7 +450,7 @@ namespace SharePointWorkflowServices.Actions
 
         private string GetUserNote(string note)
         {
-            return XmlConvert.DecodeName(note);
+            return XmlConvert.EncodeName(note);
         }
 
         private bool CheckFields()

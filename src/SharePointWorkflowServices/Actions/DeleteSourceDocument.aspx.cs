@@ -119,7 +119,7 @@ namespace SharePointWorkflowServices.Actions
 
 		private string GetUserNote(string note)
 		{
-			return XmlConvert.DecodeName(note);
+			return XmlConvert.EncodeName(note);
 		}
 
 		private void DeleteAction()

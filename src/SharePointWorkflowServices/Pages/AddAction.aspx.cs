@@ -104,7 +104,8 @@ namespace SharePointWorkflowServices.Pages
 					ddlActions.Items.Add(new ListItem(action.Name, action.Description));
 				}
 			}
-			lblActionDescription.Text = ddlActions.Items[0].Value;
+			if(ddlActions.Items.Count > 0)
+				lblActionDescription.Text = ddlActions.Items[0].Value;
 			//Reload the selected item if there is any....
 			if(ucCWFData.myState["ActionSelected"].Length > 0)
 			{
@@ -172,7 +173,7 @@ namespace SharePointWorkflowServices.Pages
 
 			foreach(Action act in myActions)
 			{
-				if(act.Name == ddlActions.SelectedItem.Text)
+				if(ddlActions.SelectedItem != null && act.Name == ddlActions.SelectedItem.Text)
 				{
 					actionIndex = act.Order;
 					panel = act.Panel;

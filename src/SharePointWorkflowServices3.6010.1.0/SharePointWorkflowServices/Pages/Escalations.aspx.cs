@@ -97,8 +97,12 @@ namespace SharePointWorkflowServices.Pages
 					ucCWFData.myState["FirstEscLoad"] = "false";
 				}
 				}
-				catch (Exception )
+				catch (Exception ex)
 				{
+					ucCWFData.myState["ErrorMsg"] = ConfigWFRM.GetString("ErrorUnexpectedError",ci);
+					ucCWFData.myState["DetailedErrorMsg"] = ex.Message;
+					ucCWFData.ucPage = "pnlErrorPage";
+					this.MoveNextPage();
 				}
 			}
 		}
@@ -141,7 +145,7 @@ namespace SharePointWorkflowServices.Pages
 			NavButtons1.NextLabel = ConfigWFRM.GetString("btnOK", ci);
 			this.NavButtons1.btnNext.Enabled = false;
 			this.NavButtons1.btnNext.Attributes.Add("onclick", "return CheckPageInfo();");
-			this.txtEName.Attributes.Add("OnTextChanged", "Initialize();");
+			this.txtEName.Attributes.Add("onchange", "Initialize();");
 
 
 			if((ucCWFData.myState["PageTitleID"] =="lblProcessEscalation_PageTitle"))

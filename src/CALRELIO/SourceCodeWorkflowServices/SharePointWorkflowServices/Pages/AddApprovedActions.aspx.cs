@@ -121,6 +121,7 @@ namespace SharePointWorkflowServices.Pages
 				if(err.InnerException != null)
 				{
 					ucCWFData.myState["DetailedErrorMsg"] = err.Message + Environment.NewLine 
+						+ Environment.NewLine + err.InnerException.Message + Environment.NewLine 
 						+ Environment.NewLine + err.StackTrace;
 				}
 				else

@@ -127,7 +127,7 @@ namespace SharePointWorkflowServices.Pages
 			{
 				ucCWFData.myState["ErrorMsg"] = ConfigWFRM.GetString("ErrorPublishingWorkflow", ci);
 				if (ex.InnerException != null)
-					ucCWFData.myState["DetailedErrorMsg"] = ex.Message + Environment.NewLine + Environment.NewLine + ex.StackTrace;
+					ucCWFData.myState["DetailedErrorMsg"] = ex.Message + Environment.NewLine + Environment.NewLine + ex.InnerException.Message + Environment.NewLine + Environment.NewLine + ex.StackTrace;
 				else
 					ucCWFData.myState["DetailedErrorMsg"] = ex.Message;
 				ucCWFData.ucBackPage = "pnlWorkflowSettings";

@@ -149,7 +149,7 @@ namespace SharePointWorkflowServices.Pages
                 wpCWFData.myState["ErrorMsg"] = ConfigWFRM.GetString("ErrorPublishingWorkflow", ci);
                 if (ex.InnerException != null)
                 {
-                    wpCWFData.myState["DetailedErrorMsg"] = ex.Message + System.Environment.NewLine + System.Environment.NewLine + ex.StackTrace;
+                    wpCWFData.myState["DetailedErrorMsg"] = ex.Message + System.Environment.NewLine + System.Environment.NewLine + ex.InnerException.Message + System.Environment.NewLine + System.Environment.NewLine + ex.StackTrace;
                 }
                 else
                 {
