@@ -69,9 +69,8 @@ namespace SharePointWorkflowServices.Tests
 		public void DirectoryFailureIsReported()
 		{
 			// DEMO\jdo is in no site group and not in the directory; its name is the start of jdoe's.
-			string store = Path.Combine(site.Data, "sharepoint/site.xml"), seed = File.ReadAllText(store);
-			File.WriteAllText(store, seed.Replace("<Role ID=\"1073741829\"",
-				"<User ID=\"4\" LoginName=\"DEMO\\Approvers\" Name=\"Approvers\" Email=\"\" IsSiteAdmin=\"False\" IsDomainGroup=\"True\" /><Role ID=\"1073741829\""));
+			string seed = site.ChangeData("sharepoint/site.xml", "<Role ID=\"1073741829\"",
+				"<User ID=\"4\" LoginName=\"DEMO\\Approvers\" Name=\"Approvers\" Email=\"\" IsSiteAdmin=\"False\" IsDomainGroup=\"True\" /><Role ID=\"1073741829\"");
 			Browser b;
 			try
 			{
@@ -79,7 +78,7 @@ namespace SharePointWorkflowServices.Tests
 			}
 			finally
 			{
-				File.WriteAllText(store, seed);
+				site.WriteData("sharepoint/site.xml", seed);
 			}
 			Assert.Contains("Failed to load the permissions.", b.Html);
 		}

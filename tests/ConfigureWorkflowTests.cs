@@ -13,8 +13,8 @@ namespace SharePointWorkflowServices.Tests
 	{
 		public SingleActionsSiteFixture()
 		{
-			string actions = System.IO.Path.Combine(Web, "Resources/WorkflowActions.xml");
-			System.IO.File.WriteAllText(actions, System.IO.File.ReadAllText(actions).Replace("AllowMultiple=\"true\"", "AllowMultiple=\"false\""));
+			string actions = Path.Combine(Web, "Resources/WorkflowActions.xml");
+			File.WriteAllText(actions, File.ReadAllText(actions).Replace("AllowMultiple=\"true\"", "AllowMultiple=\"false\""));
 		}
 	}
 
@@ -174,8 +174,7 @@ namespace SharePointWorkflowServices.Tests
 		[Fact]
 		public void CopyDocumentShowsWhyNoSiteIsListed()
 		{
-			string k2 = System.IO.Path.Combine(site.Data, "k2.xml"), was = site.ReadData("k2.xml");
-			System.IO.File.WriteAllText(k2, was.Replace("SiteGroup Name=\"Contributor\" Permissions=\"6,7,8\"", "SiteGroup Name=\"Contributor\" Permissions=\"2,6,7,8\""));
+			string was = site.ChangeData("k2.xml", "SiteGroup Name=\"Contributor\" Permissions=\"6,7,8\"", "SiteGroup Name=\"Contributor\" Permissions=\"2,6,7,8\"");
 			try
 			{
 				Browser b = site.Browser("DEMO\\jdoe").Get(Entry).PostBack("Panels1$WorkflowMain1$rptProcesses$ctl01$lnkEditItem", null);
@@ -186,7 +185,7 @@ namespace SharePointWorkflowServices.Tests
 			}
 			finally
 			{
-				System.IO.File.WriteAllText(k2, was);
+				site.WriteData("k2.xml", was);
 			}
 		}
 
@@ -208,17 +207,6 @@ namespace SharePointWorkflowServices.Tests
 			Assert.Contains("Panels1$WorkflowSettings1$txtName", b.Html);
 		}
 
-		/// <summary>
-		/// Replaces text in the SharePoint stand-in's store and returns the store as it was, for the test to put back.
-		/// </summary>
-		string ChangeStore(string from, string to)
-		{
-			string was = site.ReadData("sharepoint/site.xml");
-			Assert.Contains(from, was);
-			File.WriteAllText(Path.Combine(site.Data, "sharepoint/site.xml"), was.Replace(from, to));
-			return was;
-		}
-
 		[Fact]
 		public void QuickLaunchShowsStageTitleWithApostrophe()
 		{
@@ -233,7 +221,7 @@ namespace SharePointWorkflowServices.Tests
 		[Fact]
 		public void SaveKeepsAccentedCharacters()
 		{
-			string was = ChangeStore("Review_x0020_and", "R\u00e9vision_x0020_and");
+			string was = site.ChangeData("sharepoint/site.xml", "Review_x0020_and", "R\u00e9vision_x0020_and");
 			try
 			{
 				Browser b = site.Browser(null).Get(Entry).PostBack("SaveWorkflow", "0");
@@ -241,14 +229,14 @@ namespace SharePointWorkflowServices.Tests
 			}
 			finally
 			{
-				File.WriteAllText(Path.Combine(site.Data, "sharepoint/site.xml"), was);
+				site.WriteData("sharepoint/site.xml", was);
 			}
 		}
 
 		[Fact]
 		public void EventUsedInTheLibraryIsNotOffered()
 		{
-			string was = ChangeStore("<EventType>Manual</EventType>", "<EventType>Update</EventType>");
+			string was = site.ChangeData("sharepoint/site.xml", "<EventType>Manual</EventType>", "<EventType>Update</EventType>");
 			try
 			{
 				Browser b = EditSeededWorkflow();
@@ -263,7 +251,7 @@ namespace SharePointWorkflowServices.Tests
 			}
 			finally
 			{
-				File.WriteAllText(Path.Combine(site.Data, "sharepoint/site.xml"), was);
+				site.WriteData("sharepoint/site.xml", was);
 			}
 		}
 	}

@@ -61,6 +61,22 @@ namespace SharePointWorkflowServices.Tests
 			return File.ReadAllText(Path.Combine(Data, name));
 		}
 
+		public void WriteData(string name, string text)
+		{
+			File.WriteAllText(Path.Combine(Data, name), text);
+		}
+
+		/// <summary>
+		/// Replaces text in a file of the data folder and returns the file as it was, for the test to put back with WriteData.
+		/// </summary>
+		public string ChangeData(string name, string from, string to)
+		{
+			string was = ReadData(name);
+			Xunit.Assert.Contains(from, was);
+			WriteData(name, was.Replace(from, to));
+			return was;
+		}
+
 		public void Dispose()
 		{
 			try { host.Kill(); } catch {}
