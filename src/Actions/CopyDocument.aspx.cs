@@ -518,7 +518,7 @@ namespace SharePointWorkflowServices.Actions
 
 			switch(button)
 			{
-				case UCBase.NavButton.PreviousButton:
+				case UCBase.NavButton.Back:
 					if(ucCWFData.myState["NewAction"] == "true")
 					{
 						backPanel = "pnlAddAction"; 
@@ -528,7 +528,7 @@ namespace SharePointWorkflowServices.Actions
 						backPanel = ucCWFData.myState["BackPanel"];
 					}
 					break;
-				case UCBase.NavButton.NextButton:
+				case UCBase.NavButton.Next:
                     if (CheckFields())
                     {
                         ucCWFData.myState["LoadData"] = "true";
@@ -540,7 +540,7 @@ namespace SharePointWorkflowServices.Actions
                         showError = true;
                     }
 					break;
-				case UCBase.NavButton.CancelButton:
+				case UCBase.NavButton.Cancel:
 					backPanel = ucCWFData.myState["BackPanel"];
 					break;
 			}

@@ -182,7 +182,7 @@ namespace SharePointWorkflowServices.Actions
 			string backPanel = "";
 			switch(button)
 			{
-				case UCBase.NavButton.PreviousButton:
+				case UCBase.NavButton.Back:
 					if(ucCWFData.myState["NewAction"] == "true")
 					{
 						backPanel = "pnlAddAction"; 
@@ -192,7 +192,7 @@ namespace SharePointWorkflowServices.Actions
 						backPanel = ucCWFData.myState["BackPanel"];
 					}
 					break;
-				case UCBase.NavButton.NextButton:
+				case UCBase.NavButton.Next:
                     if (CheckFields())
                     {
                         AddOrUpdateAction(ucCWFData.myState["ActionBase"], GetUserNote(txtUserNote.Text), GetActionXml());
@@ -203,7 +203,7 @@ namespace SharePointWorkflowServices.Actions
                         showError = true;
                     }
 					break;
-				case UCBase.NavButton.CancelButton:					
+				case UCBase.NavButton.Cancel:					
 					backPanel = ucCWFData.myState["BackPanel"];		
 					break;
 			}

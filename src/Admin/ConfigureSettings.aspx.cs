@@ -302,7 +302,7 @@ namespace SharePointWorkflowServices.Admin
 					pagePath = "pnlAdminMain";
 					break;
 				}
-				case UCBase.NavButton.Home:
+				case UCBase.NavButton.Cancel:
 				{
 					pagePath = "pnlAdminMain";
 					break;

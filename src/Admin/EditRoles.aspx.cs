@@ -187,7 +187,7 @@ namespace SharePointWorkflowServices.Admin
 					pagePath = "pnlManageRoles";
 					break;
 				}
-				case UCBase.NavButton.Home:
+				case UCBase.NavButton.Cancel:
 				{
 					pagePath = "pnlAdminMain";
 					break;

@@ -141,7 +141,7 @@ namespace SharePointWorkflowServices.Pages
 			string goTo = "";
 			switch(button)
 			{
-				case NavButton.FinalApproval:
+				case NavButton.Cancel:
 					goTo = "pnlStagesList";
 
 					break;

@@ -311,18 +311,18 @@ namespace SharePointWorkflowServices.Pages
 
 			switch(button)
 			{
-				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.BackButton:
+				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.Back:
 					
 					pgToDisplay = "pnlAddUsers";
 					break;
 				
-				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.NextButton:   //ok was clicked
+				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.Next:   //ok was clicked
 					
 					pgToDisplay = "pnlStageSettings";
 					AddUsersToStage();
 					break;
 				
-				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.CancelButton:
+				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.Cancel:
 					
 					pgToDisplay = "pnlStageSettings";
 					break;

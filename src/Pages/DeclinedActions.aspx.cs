@@ -143,12 +143,12 @@ namespace SharePointWorkflowServices.Pages
 
 			switch(button)
 			{
-				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.BackButton:
+				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.Back:
 					
 					pgToDisplay = "pnlApproved";					
 					break;
 
-				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.NextButton:			//Preview
+				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.Next:			//Preview
 					ucCWFData.myState["SPFolderURL"] = spFolder.Url;
 					ucCWFData.myState["RunTime"] = "false";
 					ucCWFData.ucBackPage = "pnlDeclined";
@@ -165,12 +165,12 @@ namespace SharePointWorkflowServices.Pages
 					Server.Transfer("ViewFlowPage.aspx");
 					break;
 
-				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.CancelButton:
+				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.Cancel:
 					
 					pgToDisplay = "pnlWorkflowSettings";					
 					break;
 
-				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.PublishButton:
+				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.Publish:
 					
 					if (PublishWorkflow())
 					{

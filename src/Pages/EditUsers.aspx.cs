@@ -112,7 +112,7 @@ namespace SharePointWorkflowServices.Pages
 			bool bolOK = false;
 			switch(button)
 			{
-				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.NextButton:
+				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.Next:
 					if(CheckFields())
 						UpdateUsers();
 					else
@@ -120,11 +120,11 @@ namespace SharePointWorkflowServices.Pages
 						bolOK = true;
 					break;
 
-				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.BackButton:
+				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.Back:
 					// Go back without doing anything
 					break;
 
-				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.CancelButton:
+				case SourceCode.SharePointWorkflowServicesWebObject.UCBase.NavButton.Cancel:
 					// Adding users was cancelled so don't update anything
 					break;
 			}

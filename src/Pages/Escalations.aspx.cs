@@ -427,7 +427,7 @@ namespace SharePointWorkflowServices.Pages
 			switch (button)
 			{
 					// if its next then save the data, set the back page and move across
-				case NavButton.next:
+				case NavButton.Next:
 					if (IsValidUsers())
 					{
 						if (CheckFields())
@@ -444,7 +444,7 @@ namespace SharePointWorkflowServices.Pages
 						flag = true;
 					}
 					break;
-				case NavButton.delete:
+				case NavButton.Delete:
 					DeleteEscalation();
 					break;
 			}

@@ -650,7 +650,7 @@ namespace SharePointWorkflowServices.Pages
 
 			switch (button)
 			{
-				case NavButton.NextButton:
+				case NavButton.Next:
 					if (this.CheckFields())
 					{
 						SaveData();
@@ -665,14 +665,14 @@ namespace SharePointWorkflowServices.Pages
 						error = true;
 					}
 					break;
-				case NavButton.BackButton:
+				case NavButton.Back:
 					//not used
 					nextpage = "pnlWorkflowMain";
 					break;
-				case NavButton.CancelButton:					
+				case NavButton.Cancel:					
 					nextpage = "pnlWorkflowMain";
 					break;
-				case NavButton.PublishButton:
+				case NavButton.Publish:
 					SaveData();
 					this.UpdateCurrentSettings();
 					Boolean publishSuccess = false;

@@ -18,8 +18,7 @@ namespace SourceCode.SharePointWorkflowServicesWebObject
 		#region NavButton
 
 		/// <summary>
-		/// The buttons NavButtons raises (Next, Back, Cancel, Delete, Publish); the other names are the
-		/// names some panels switch on for the same buttons.
+		/// The buttons NavButtons raises.
 		/// </summary>
 		public enum NavButton
 		{
@@ -27,16 +26,7 @@ namespace SourceCode.SharePointWorkflowServicesWebObject
 			Back,
 			Cancel,
 			Delete,
-			Publish,
-			NextButton = Next,
-			next = Next,
-			BackButton = Back,
-			PreviousButton = Back,
-			CancelButton = Cancel,
-			Home = Cancel,
-			FinalApproval = Cancel,
-			PublishButton = Publish,
-			delete = Delete
+			Publish
 		}
 
 		#endregion
