@@ -233,55 +233,55 @@ namespace SharePointWorkflowServices
 				//otherwise they can not.
 				switch(iPerm)
 				{
-					case 1: //create
+					case (int)PermissionTypes.Create:
 						if(!permissionList.Contains(PermissionTypes.Create))
 						{
 							permissionList.Add(PermissionTypes.Create);
 						}
 						break;
-					case 2: //edit
+					case (int)PermissionTypes.Edit:
 						if(!permissionList.Contains(PermissionTypes.Edit))
 						{
 							permissionList.Add(PermissionTypes.Edit);
 						}
 						break;
-					case 3: //delete
+					case (int)PermissionTypes.Delete:
 						if(!permissionList.Contains(PermissionTypes.Delete))
 						{
 							permissionList.Add(PermissionTypes.Delete);
 						}
 						break;
-					case 4: //Save
+					case (int)PermissionTypes.Save:
 						if(!permissionList.Contains(PermissionTypes.Save))
 						{
 							permissionList.Add(PermissionTypes.Save);
 						}
 						break;
-					case 5: //Upload
+					case (int)PermissionTypes.Upload:
 						if(!permissionList.Contains(PermissionTypes.Upload))
 						{
 							permissionList.Add(PermissionTypes.Upload);
 						}
 						break;
-					case 6: //Start
+					case (int)PermissionTypes.Start:
 						if(!permissionList.Contains(PermissionTypes.Start))
 						{
 							permissionList.Add(PermissionTypes.Start);
 						}
 						break;
-					case 7: //View
+					case (int)PermissionTypes.View:
 						if(!permissionList.Contains(PermissionTypes.View))
 						{
 							permissionList.Add(PermissionTypes.View);
 						}
 						break;
-					case 8: //ViewParticipate
+					case (int)PermissionTypes.ViewParticipate:
 						if(!permissionList.Contains(PermissionTypes.ViewParticipate))
 						{
 							permissionList.Add(PermissionTypes.ViewParticipate);
 						}
 						break;
-					case 9: //Admin
+					case (int)PermissionTypes.Admin:
 						if(!permissionList.Contains(PermissionTypes.Admin))
 						{
 							permissionList.Add(PermissionTypes.Admin);

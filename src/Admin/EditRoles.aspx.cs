@@ -128,31 +128,31 @@ namespace SharePointWorkflowServices.Admin
                     permissionID = int.Parse(permission.Attributes["ID"].InnerText);
                     switch(permissionID)
                     {
-                        case 1:
+                        case (int)SecurityHelper.PermissionTypes.Create:
                             chkCreate.Checked = true;
                             break;
-                        case 2:
+                        case (int)SecurityHelper.PermissionTypes.Edit:
                             chkEdit.Checked = true;
                             break;
-                        case 3:
+                        case (int)SecurityHelper.PermissionTypes.Delete:
                             chkDelete.Checked = true;
                             break;
-                        case 4:
+                        case (int)SecurityHelper.PermissionTypes.Save:
                             chkSave.Checked = true;
                             break;
-                        case 5:
+                        case (int)SecurityHelper.PermissionTypes.Upload:
                             chkUpload.Checked = true;
                             break;
-                        case 6:
+                        case (int)SecurityHelper.PermissionTypes.Start:
                             chkStart.Checked = true;
                             break;
-                        case 7:
+                        case (int)SecurityHelper.PermissionTypes.View:
                             chkView.Checked = true;
                             break;
-                        case 8:
+                        case (int)SecurityHelper.PermissionTypes.ViewParticipate:
                             chkViewParticipate.Checked = true;
                             break;
-                        case 9:
+                        case (int)SecurityHelper.PermissionTypes.Admin:
                             chkAdmin.Checked = true;
                             break;
                     }
