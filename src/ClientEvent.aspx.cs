@@ -238,7 +238,7 @@ namespace SharePointWorkflowServices
 					SourceCode.K2ROM.WorklistItem wli;
 					wli = k2Cnn.OpenWorklistItem(SN,"ASP");
 					wpCWFData.WFConfig = SourceCode.SharePointWorkflowServices2005.ConfigObject.Config.createObject(
-						(string)wli.ProcessInstance.XmlFields["Configuration"].Value);
+						wli.ProcessInstance.XmlFields["Configuration"].Value);
 
 					//Setup the WebService for kprocessflow
 					svc = new DBServices();
@@ -252,7 +252,7 @@ namespace SharePointWorkflowServices
 					wpCWFData.PF.RecalculateCompleted();
 					wpCWFData.myState["TargetGUID"] = (string)wli.ProcessInstance.DataFields["Target"].Value;
 					wpCWFData.myState["MemberGUID"] = (string)wli.ActivityInstanceDestination.DataFields["Member"].Value;
-					wpCWFData.myState["OriginatorComments"] = ((object)wli.ProcessInstance.DataFields["K2Comments"].Value).ToString() ;
+					wpCWFData.myState["OriginatorComments"] = wli.ProcessInstance.DataFields["K2Comments"].Value.ToString() ;
 
 					//Find the target (group) and member (user or group within group)
 					string targetGUID = (string)wli.ProcessInstance.DataFields["Target"].Value;
@@ -269,7 +269,7 @@ namespace SharePointWorkflowServices
 						UpdateCurrentTargetGroup(wpCWFData.PF,target,member);
 					}
 
-					if (this.Context.User.Identity.Name.ToLower() == ((object)wli.ProcessInstance.DataFields["K2Originator"].Value).ToString().ToLower() )
+					if (this.Context.User.Identity.Name.ToLower() == wli.ProcessInstance.DataFields["K2Originator"].Value.ToString().ToLower() )
 					{
 						wpCWFData.myState["IsOriginator"] = "true";
 					}
@@ -278,9 +278,9 @@ namespace SharePointWorkflowServices
 						wpCWFData.myState["IsOriginator"] = "false";
 					}
 
-					wpCWFData.myState["Originator"] = ((object)wli.ProcessInstance.DataFields["K2Originator"].Value).ToString();
-					wpCWFData.myState["EditMode"] = ((object)wli.ProcessInstance.DataFields["ForwardFor"].Value).ToString();
-					wpCWFData.myState["IAmRoot"] = ((object)wli.ProcessInstance.DataFields["IAmRoot"].Value).ToString();
+					wpCWFData.myState["Originator"] = wli.ProcessInstance.DataFields["K2Originator"].Value.ToString();
+					wpCWFData.myState["EditMode"] = wli.ProcessInstance.DataFields["ForwardFor"].Value.ToString();
+					wpCWFData.myState["IAmRoot"] = wli.ProcessInstance.DataFields["IAmRoot"].Value.ToString();
 
 					//Update the resource list
 					Common.ResolveDestObject(k2Cnn.User.FQN);
@@ -288,7 +288,7 @@ namespace SharePointWorkflowServices
 					//Update the process flow object in an asynchronous thread
 					svc.UpdateProcessFlowObject1(procInstFieldLock,wpCWFData.PF.GetSerializedXML(),true);
 
-					if (((object)wli.ProcessInstance.DataFields["StageType"].Value).ToString() == "Parallel")
+					if (wli.ProcessInstance.DataFields["StageType"].Value.ToString() == "Parallel")
 					{
 						//after sync event the file might have been updated while this one was blocked, in the previous stage, so we need to refresh it'as attached document xml 
 						//stored on the workitem object.
@@ -296,7 +296,7 @@ namespace SharePointWorkflowServices
 						try
 						{
 							tempConn.Open(Common.GetK2Server, "[;];Anonymous=true");
-							SourceCode.K2ROM.ProcessInstance procInst = tempConn.OpenProcessInstance(int.Parse(((object)wli.ProcessInstance.DataFields["MainProcessId"].Value).ToString()));            
+							SourceCode.K2ROM.ProcessInstance procInst = tempConn.OpenProcessInstance(int.Parse(wli.ProcessInstance.DataFields["MainProcessId"].Value.ToString()));            
 							wli.ProcessInstance.XmlFields["AttachedDocuments"].Value = procInst.XmlFields["AttachedDocuments"].Value;
 							wli.Update();
 						}

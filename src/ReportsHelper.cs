@@ -18,9 +18,7 @@ namespace SharePointWorkflowServices
 				services.Url = Common.GetDBServicesURL;
 				services.Credentials = System.Net.CredentialCache.DefaultCredentials;
 
-				string xml = services.GetProcessOverviewXml(folderID, subFolder);
-
-				return xml;
+				return services.GetProcessOverviewXml(folderID, subFolder);
 			}
 		}
 
@@ -30,9 +28,7 @@ namespace SharePointWorkflowServices
 			{
 				services.Url = Common.GetDBServicesURL;
 				services.Credentials = System.Net.CredentialCache.DefaultCredentials;
-				string xml = services.GetProcessInstancesXml(folderID, subFolder);
-				
-				return xml;
+				return services.GetProcessInstancesXml(folderID, subFolder);
 			}
 		}
 

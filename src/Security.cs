@@ -324,8 +324,7 @@ namespace SharePointWorkflowServices
 				SecurityHelper.RevertToSelf();
 				userGroupWs.Url = webUrl + "_vti_bin/usergroup.asmx";
 				userGroupWs.Credentials = spsUtilities.GetCredentials(spWeb.Url);
-				XmlNode roles = userGroupWs.GetRoleCollectionFromUser(GetLoginName(spWeb));
-				return roles;
+				return userGroupWs.GetRoleCollectionFromUser(GetLoginName(spWeb));
 			}
 			finally
 			{

@@ -49,8 +49,7 @@ namespace SharePointWorkflowServices
 				if (this.ViewState["Processes"] != null) 
 				{
 					string strTmpProcesses = this.ViewState["Processes"].ToString();
-					object temp = Common.DeSerializeData(_processes, strTmpProcesses, typeof(SourceCode.SharePointWorkflowServicesWebObject.ProcessCollection));
-					_processes = (SourceCode.SharePointWorkflowServicesWebObject.ProcessCollection) temp;
+					_processes = (SourceCode.SharePointWorkflowServicesWebObject.ProcessCollection) Common.DeSerializeData(_processes, strTmpProcesses, typeof(SourceCode.SharePointWorkflowServicesWebObject.ProcessCollection));
 
 				}
 

@@ -462,8 +462,7 @@ namespace SharePointWorkflowServices.Actions
                 this.Page.RegisterClientScriptBlock("", "<script language='javascript'>alert('"+message+"');</script>");
                 return false;
             }
-            string regex = Common.DefaultRegEx;
-            Regex re = new Regex(regex);
+            Regex re = new Regex(Common.DefaultRegEx);
 
             if (txtUserNote.Text.Length > 0 && !(re.IsMatch(txtUserNote.Text)))
             {

@@ -214,7 +214,7 @@ namespace SharePointWorkflowServices.ClientEventPages
 				if(this.DO.Type != "NotFound")
 				{
 					TableCell userName = new TableCell();
-          if(Boolean.Parse((string)this.ucCWFData.myState["SendOriginator"])==true)
+          if(Boolean.Parse(this.ucCWFData.myState["SendOriginator"])==true)
 					{
 						userName.Text = "[Originator]";
 					}

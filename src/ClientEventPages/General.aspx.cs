@@ -64,7 +64,7 @@ namespace SharePointWorkflowServices.ClientEventPages
 					SetLabelsAndValues();
 					if(ucCWFData.myState["IsSubmit"].ToLower() == "false")
 					{
-						string GUID = ucCWFData.myState["MemberGUID"] as string;
+						string GUID = ucCWFData.myState["MemberGUID"];
 						Member destMember = ucCWFData.PF.FindMember(GUID);
 						if(ucCWFData.myState["OriginatorComments"].Length > 0)
 						{

@@ -382,8 +382,8 @@ namespace SharePointWorkflowServices.ClientEventPages{
 					MyK2ProcessInstance.XmlFields["EventDetail"].Value	= Common.GetEventDetailXml(SelectedFile);
 					
                         MyK2ProcessInstance.XmlFields["Configuration"].Value = ucCWFData.WFConfig.getSerializedXML();
-                        MyK2ProcessInstance.DataFields["K2Originator"].Value = (string)Context.User.Identity.Name;
-					MyK2ProcessInstance.DataFields["K2Comments"].Value = (string)txtComments.Text;
+                        MyK2ProcessInstance.DataFields["K2Originator"].Value = Context.User.Identity.Name;
+					MyK2ProcessInstance.DataFields["K2Comments"].Value = txtComments.Text;
 
 					
 					MyK2Cnn.StartProcessInstance(MyK2ProcessInstance);

@@ -272,7 +272,7 @@ namespace SharePointWorkflowServices.Pages
 
 					if(arrList.Count > 0)
 					{
-						users = (Array)arrList.ToArray();
+						users = arrList.ToArray();
 					}				
 				}			
 				usersReturned = users;		

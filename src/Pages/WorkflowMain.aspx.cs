@@ -173,7 +173,7 @@ namespace SharePointWorkflowServices.Pages
                                 int index = int.Parse(Request.Form["__EVENTARGUMENT"].ToString());
 
                                 string title = "";
-                                if (((DataRow)ProcessTable.Rows[index]).ItemArray.Length > 1)
+                                if (ProcessTable.Rows[index].ItemArray.Length > 1)
                                     title = ProcessTable.Rows[index]["Title"].ToString();
                                 if (title.Length > 0 && ((HtmlInputControl)this.hDelete).Value == "Delete")
                                 {
@@ -753,9 +753,7 @@ namespace SharePointWorkflowServices.Pages
         private bool CanAccessPage()
         {
 
-            System.Array arrPermissions = permissionsList;
-
-            foreach (SecurityHelper.PermissionTypes p in arrPermissions)
+            foreach (SecurityHelper.PermissionTypes p in permissionsList)
             {
                 switch (p)
                 {

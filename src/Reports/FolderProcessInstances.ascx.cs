@@ -268,7 +268,7 @@ namespace SharePointWorkflowServices.Reports
 			{
 				if(nextRow["Data_Name"].ToString().ToLower()=="action")
 				{
-					ucCWFData.myState["Action"] = (string)nextRow["Data_Value"].ToString();
+					ucCWFData.myState["Action"] = nextRow["Data_Value"].ToString();
 					break;
 				}
 			}

@@ -39,7 +39,7 @@ namespace SharePointWorkflowServices.UserControls {
 					doc = ucCWFData.PF.RenderProcessViewPropertyHTMLDocument(settings);
 				}
 				catch (Exception ex) {
-					Common.WriteErrorToEventLog(ex.ToString(), 4);
+					Common.WriteErrorToEventLog(ex.ToString(), Common.FailedToRenderProcessUserFlow);
 					throw;
 				}
 				if (doc == "") {

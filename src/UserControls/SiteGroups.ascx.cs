@@ -140,9 +140,7 @@ namespace SharePointWorkflowServices.UserControls
 			ListItemCollection result = new ListItemCollection();
 
 			int i = 0;
-			SPRoleCollection dt =  this.spWeb.Roles;
-
-			foreach (SPRole spRole in dt)
+			foreach (SPRole spRole in this.spWeb.Roles)
 			{
 				string selected = Common.GetControlByValue("CheckBox_" + i);
 
