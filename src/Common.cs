@@ -1169,23 +1169,23 @@ namespace SharePointWorkflowServices
 			{
 				// Create the XML containing all the meta data for each file that is attached to the workflow.
 				XmlDocument xmlDoc = new XmlDocument();
-				XmlNode parentNumbers = null;
-				XmlNode childNumber = null;
+				XmlNode documentsNode = null;
+				XmlNode childNode = null;
 				int id = 0;
 
 				xmlDoc.LoadXml("<spsdocuments></spsdocuments>");
 
-				parentNumbers = xmlDoc.CreateNode(XmlNodeType.Element, "documents", null);
-				xmlDoc.DocumentElement.AppendChild(parentNumbers);
+				documentsNode = xmlDoc.CreateNode(XmlNodeType.Element, "documents", null);
+				xmlDoc.DocumentElement.AppendChild(documentsNode);
 
 				foreach (SourceCode.SharePoint.HelperClasses.File file in files)
 				{
 					id++;
 
-					childNumber = xmlDoc.CreateNode(XmlNodeType.Element, "document", null);
-					childNumber.Attributes.Append((XmlAttribute)xmlDoc.CreateNode(XmlNodeType.Attribute, "id", null));
-					childNumber.Attributes.GetNamedItem("id").Value = id.ToString();
-					parentNumbers.AppendChild(childNumber);
+					childNode = xmlDoc.CreateNode(XmlNodeType.Element, "document", null);
+					childNode.Attributes.Append((XmlAttribute)xmlDoc.CreateNode(XmlNodeType.Attribute, "id", null));
+					childNode.Attributes.GetNamedItem("id").Value = id.ToString();
+					documentsNode.AppendChild(childNode);
 
 					XmlNode newElem = xmlDoc.CreateNode(XmlNodeType.Element, "server", null);
 					if (file.ServerUrl.EndsWith("/"))
@@ -1193,7 +1193,7 @@ namespace SharePointWorkflowServices
 						file.ServerUrl = file.ServerUrl.Substring(0, file.ServerUrl.Length - 1);
 					}
 					newElem.InnerText = file.ServerUrl;
-					childNumber.AppendChild(newElem);
+					childNode.AppendChild(newElem);
 
 					newElem = xmlDoc.CreateNode(XmlNodeType.Element, "site", null);
 					if (!file.SiteUrl.StartsWith("/"))
@@ -1201,30 +1201,30 @@ namespace SharePointWorkflowServices
 						file.SiteUrl = "/" + file.SiteUrl;
 					}
 					newElem.InnerText = file.SiteUrl;
-					childNumber.AppendChild(newElem);
+					childNode.AppendChild(newElem);
 
 					newElem = xmlDoc.CreateNode(XmlNodeType.Element, "workspace", null);
-					childNumber.AppendChild(newElem);
+					childNode.AppendChild(newElem);
 
 					newElem = xmlDoc.CreateNode(XmlNodeType.Element, "folder", null);
 					newElem.InnerText = file.Folder;
-					childNumber.AppendChild(newElem);
+					childNode.AppendChild(newElem);
 
 					newElem = xmlDoc.CreateNode(XmlNodeType.Element, "docname", null);
 					newElem.InnerText = file.FileName;
-					childNumber.AppendChild(newElem);
+					childNode.AppendChild(newElem);
 
 					newElem = xmlDoc.CreateNode(XmlNodeType.Element, "filefullurl", null);
 					newElem.InnerText = file.ServerUrl + file.SiteUrl + "/" + file.Folder + "/" + file.FileName;
-					childNumber.AppendChild(newElem);
+					childNode.AppendChild(newElem);
 				}
 
 				// Add empty elements for the process instance id and the document id
-				childNumber = xmlDoc.CreateNode(XmlNodeType.Element, "procinstid", null);
-				xmlDoc.DocumentElement.AppendChild(childNumber);
+				childNode = xmlDoc.CreateNode(XmlNodeType.Element, "procinstid", null);
+				xmlDoc.DocumentElement.AppendChild(childNode);
 
-				childNumber = xmlDoc.CreateNode(XmlNodeType.Element, "documentid", null);
-				xmlDoc.DocumentElement.AppendChild(childNumber);
+				childNode = xmlDoc.CreateNode(XmlNodeType.Element, "documentid", null);
+				xmlDoc.DocumentElement.AppendChild(childNode);
 
 				return xmlDoc.OuterXml;
 			}
@@ -1243,8 +1243,8 @@ namespace SharePointWorkflowServices
 				XmlDocument xmlDoc = new XmlDocument();
 
 				string sSiteFullURL = file.ServerUrl + "/" + file.SiteUrl;
-				string sDocLibFullURL = file.SiteUrl + "/" + file.Folder;
-				string sDocLibRelURL = file.ServerUrl + "/" + file.SiteUrl + "/" + file.Folder;
+				string sDocLibRelURL = file.SiteUrl + "/" + file.Folder;
+				string sDocLibFullURL = file.ServerUrl + "/" + file.SiteUrl + "/" + file.Folder;
 				string sFileRelativeURL = file.SiteUrl + "/" + file.FolderAndFileURL;
 				string sFileFullURL = file.ServerUrl + "/" + file.SiteUrl + "/" + file.FolderAndFileURL;
 
@@ -1272,11 +1272,11 @@ namespace SharePointWorkflowServices
 				xmlDoc.DocumentElement.AppendChild(tempNode);
 
 				tempNode = xmlDoc.CreateNode(XmlNodeType.Element, "DocumentLibraryRelativeUrl", null);
-				tempNode.InnerText = sDocLibFullURL;
+				tempNode.InnerText = sDocLibRelURL;
 				xmlDoc.DocumentElement.AppendChild(tempNode);
 
 				tempNode = xmlDoc.CreateNode(XmlNodeType.Element, "DocumentLibraryFullUrl", null);
-				tempNode.InnerText = HttpUtility.HtmlEncode(sDocLibRelURL);
+				tempNode.InnerText = HttpUtility.HtmlEncode(sDocLibFullURL);
 				xmlDoc.DocumentElement.AppendChild(tempNode);
 
 				tempNode = xmlDoc.CreateNode(XmlNodeType.Element, "FileName", null);

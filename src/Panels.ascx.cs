@@ -53,11 +53,11 @@ namespace SharePointWorkflowServices
 				if(c.GetType().FullName == "System.Web.UI.WebControls.Panel")
 				{
 					System.Web.UI.WebControls.Panel p = (System.Web.UI.WebControls.Panel)c;
-					UCBase k2Admin = (UCBase)p.Controls[1];	
-                    k2Admin.Actions = Common.GetWorkflowActions(ConfigWFRM, ci);
-					k2Admin.MoveNext += new SourceCode.SharePointWorkflowServicesWebObject.UCBase.EventHandlerMoveNext(ucPage_MoveNext);
-					k2Admin.SaveState += new SourceCode.SharePointWorkflowServicesWebObject.UCBase.EventHandlerSaveState(ucPage_SaveState);
-					k2Admin.InitPageTitle += new SourceCode.SharePointWorkflowServicesWebObject.UCBase.EventHandlerInitPageTitle(ucPage_InitPageTitle);
+					UCBase ucPage = (UCBase)p.Controls[1];	
+                    ucPage.Actions = Common.GetWorkflowActions(ConfigWFRM, ci);
+					ucPage.MoveNext += new SourceCode.SharePointWorkflowServicesWebObject.UCBase.EventHandlerMoveNext(ucPage_MoveNext);
+					ucPage.SaveState += new SourceCode.SharePointWorkflowServicesWebObject.UCBase.EventHandlerSaveState(ucPage_SaveState);
+					ucPage.InitPageTitle += new SourceCode.SharePointWorkflowServicesWebObject.UCBase.EventHandlerInitPageTitle(ucPage_InitPageTitle);
 				}
 			}
 			Error1.ErrorInSWS += new Error.SWSError(Error1_ErrorInSWS);
@@ -65,9 +65,9 @@ namespace SharePointWorkflowServices
 		#endregion
 
 		#region Event Handlers
-		private void ucPage_SaveState(CWFData dCWFDatd)
+		private void ucPage_SaveState(CWFData data)
 		{
-			ucCWFData = dCWFDatd;
+			ucCWFData = data;
 			SaveTheState();
 		}
 		/// <summary>

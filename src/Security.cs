@@ -194,9 +194,9 @@ namespace SharePointWorkflowServices
 						}
 						foreach(XmlNode siteGroupNode in siteGroupsNode.ChildNodes)
 						{
-							foreach(string permissionName in sharePointRoles)
+							foreach(string roleName in sharePointRoles)
 							{
-								if(permissionName == siteGroupNode.Attributes["Name"].InnerText)
+								if(roleName == siteGroupNode.Attributes["Name"].InnerText)
 								{
 									AddPermissions(siteGroupNode, ref finalPermissions);
 								}

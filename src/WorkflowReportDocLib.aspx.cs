@@ -121,10 +121,10 @@ namespace SharePointWorkflowServices
 		/// <returns></returns>
 		private bool CanAccessPage()
 		{
-			System.Array sPermisson = PermissionList;
+			System.Array permList = PermissionList;
 			bool isView = false;
 			bool blnPart = false;
-			foreach(SecurityHelper.PermissionTypes sPermission in sPermisson)
+			foreach(SecurityHelper.PermissionTypes sPermission in permList)
 			{
 				switch(sPermission)
 				{

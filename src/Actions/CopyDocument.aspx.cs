@@ -260,9 +260,9 @@ namespace SharePointWorkflowServices.Actions
                 {
                     ddlSPServers.Items.Clear();
 
-                    foreach(XmlNode servers in sharePointNode.ChildNodes)
+                    foreach(XmlNode serverNode in sharePointNode.ChildNodes)
                     {
-                        ddlSPServers.Items.Add(new ListItem(servers.Attributes["Name"].InnerText, servers.Attributes["URL"].InnerText));
+                        ddlSPServers.Items.Add(new ListItem(serverNode.Attributes["Name"].InnerText, serverNode.Attributes["URL"].InnerText));
                     }
 
                     // Configuration for multiple servers add top selection

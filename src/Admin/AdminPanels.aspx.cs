@@ -39,10 +39,10 @@ namespace SharePointWorkflowServices.Admin
         }
 
         #region ucPage_SaveState
-        private void ucPage_SaveState(CWFData dCWFDatd)
+        private void ucPage_SaveState(CWFData data)
         {
 
-            ucCWFData = dCWFDatd;
+            ucCWFData = data;
             SaveTheState();
 
         }

@@ -223,13 +223,13 @@ namespace SharePointWorkflowServices.Admin
             {
                 servers = servers.Substring(0, (hSPServers.Value.Length - 1));
 
-                string[] o = servers.Split(',');
-                foreach(string p in o)
+                string[] serverEntries = servers.Split(',');
+                foreach(string serverEntry in serverEntries)
                 {
-                    string[] pp = p.Split('|');
+                    string[] nameAndURL = serverEntry.Split('|');
                     
-                    string strName = pp.GetValue(0).ToString();
-                    string strURL = pp.GetValue(1).ToString();
+                    string strName = nameAndURL.GetValue(0).ToString();
+                    string strURL = nameAndURL.GetValue(1).ToString();
 
                     //Add the server node
                     XmlNode spserver = doc.CreateNode(System.Xml.XmlNodeType.Element, "SPServer", "");

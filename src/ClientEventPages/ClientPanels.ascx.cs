@@ -102,9 +102,9 @@ namespace SharePointWorkflowServices.ClientEventPages
 			}
 		}
 		
-		private void ucPage_SaveState(SourceCode.SharePointWorkflowServicesWebObject.CWFData dCWFDatd)
+		private void ucPage_SaveState(SourceCode.SharePointWorkflowServicesWebObject.CWFData data)
 		{
-			this.ucCWFData = dCWFDatd;
+			this.ucCWFData = data;
 			this.SaveTheState();
 		}
 

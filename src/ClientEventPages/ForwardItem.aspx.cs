@@ -367,24 +367,24 @@ namespace SharePointWorkflowServices.ClientEventPages
 		}
 		private bool CheckFields()
 		{
-			Regex InvalidUser    = new Regex(@"^[a-zA-Z0-9]*[a-zA-Z0-9\s,.\-_\(\)\\@.]+$");
-			Regex InvalidComment = new Regex(@"^[a-zA-Z0-9]*[a-zA-Z0-9\s,.\-_\(\)]+$");
-			if(!this.chbOriginator.Checked && !InvalidUser.IsMatch(this.txtUsers.Text))
+			Regex ValidUser    = new Regex(@"^[a-zA-Z0-9]*[a-zA-Z0-9\s,.\-_\(\)\\@.]+$");
+			Regex ValidComment = new Regex(@"^[a-zA-Z0-9]*[a-zA-Z0-9\s,.\-_\(\)]+$");
+			if(!this.chbOriginator.Checked && !ValidUser.IsMatch(this.txtUsers.Text))
 			{
 				string sMsg = ConfigWFRM.GetString("ErrorInvalidCharacters", ci).Replace("{0}", this.lblUser.Text);
 				Page.RegisterClientScriptBlock("", "<script language='javascript'>alert('" + sMsg + "');</script>");
 				return false;
 			}
-			InvalidComment = new Regex(@"^[a-zA-Z0-9]*[a-zA-Z0-9\s,.\-_\(\)]+$");
+			ValidComment = new Regex(@"^[a-zA-Z0-9]*[a-zA-Z0-9\s,.\-_\(\)]+$");
 			if(this.txtInstructions.Text.Length > 8000)
 			{
 				string sMsg = ConfigWFRM.GetString("ErrorTextExceedingCharLimit8000", ci).Replace("{0}", this.lblInstructions.Text);
 				Page.RegisterClientScriptBlock("", "<script language='javascript'>alert('" + sMsg + "');</script>");
 				return false;
 			}
-			InvalidComment = new Regex(Common.DefaultRegEx);
+			ValidComment = new Regex(Common.DefaultRegEx);
 			
-			if(!InvalidComment.IsMatch(this.txtInstructions.Text))
+			if(!ValidComment.IsMatch(this.txtInstructions.Text))
 			{
 				string sMsg = ConfigWFRM.GetString("ErrorInvalidCharacters", ci).Replace("{0}", this.lblInstructions.Text);
 				Page.RegisterClientScriptBlock("", "<script language='javascript'>alert('" + sMsg + "');</script>");
@@ -413,7 +413,7 @@ namespace SharePointWorkflowServices.ClientEventPages
 
 		private void NavButtons1_navButtonClicked(NavButton button)
 		{
-			bool flag = false;
+			bool stayOnPage = false;
 			switch (button)
 			{
 				case NavButton.Next:
@@ -427,7 +427,7 @@ namespace SharePointWorkflowServices.ClientEventPages
 						ucCWFData.ucPage = "pnlConfirmForwarding";
 					}
 					else
-						flag = true;
+						stayOnPage = true;
 					break;
 				case NavButton.Back:
 					Instructions = "";
@@ -435,7 +435,7 @@ namespace SharePointWorkflowServices.ClientEventPages
 					ucCWFData.ucPage = "pnlGeneral";
 					break;
 			}
-			if (!flag) {
+			if (!stayOnPage) {
 				base.MoveNextPage();
 			}
 		}

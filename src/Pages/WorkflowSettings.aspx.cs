@@ -115,10 +115,9 @@ namespace SharePointWorkflowServices.Pages
 			{
 				try
 				{
-                    string emptyGuid = ucCWFData.myState["UniqueWFID"].ToString();
-                    Guid empty = Guid.Empty;
+                    string uniqueWFID = ucCWFData.myState["UniqueWFID"].ToString();
 
-                    if (emptyGuid != empty.ToString() && this.Cache[ucCWFData.myState["UniqueWFID"]] != null && (txtName.Text.Length > 0))
+                    if (uniqueWFID != Guid.Empty.ToString() && this.Cache[ucCWFData.myState["UniqueWFID"]] != null && (txtName.Text.Length > 0))
 					{
 						UpdateData();
 					}
@@ -742,13 +741,13 @@ namespace SharePointWorkflowServices.Pages
 					string wfValues = "";
 			
 					//get the list of workflows
-					SPList eventsList = spWeb.Lists[Common.ConfigListName];
+					SPList configList = spWeb.Lists[Common.ConfigListName];
 
-					SPListItem eventsListItem;
-					foreach (Microsoft.SharePoint.SPListItem eventsListItem_loopVariable in spWeb.Lists[Common.ConfigListName].Items)
+					SPListItem configListItem;
+					foreach (Microsoft.SharePoint.SPListItem configListItem_loopVariable in spWeb.Lists[Common.ConfigListName].Items)
                     {
-						eventsListItem = eventsListItem_loopVariable;
-						Config currConfig = Config.createObject(eventsListItem["Configuration"].ToString());
+						configListItem = configListItem_loopVariable;
+						Config currConfig = Config.createObject(configListItem["Configuration"].ToString());
 
 						if (currConfig.SourceDocumentLibrary.SPSDocumentLibraryID.ToLower() == spFolder.ContainingDocumentLibrary.ToString().ToLower() && 
 							currConfig.SourceDocumentLibrary.SPSDocumentLibrary == spFolder.Url)

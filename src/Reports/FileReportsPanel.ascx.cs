@@ -45,10 +45,10 @@ namespace SharePointWorkflowServices.Reports
 		}
 
 		// Update CWFData
-		private void ucPage_SaveState(CWFData dCWFDatd)
+		private void ucPage_SaveState(CWFData data)
 		{
 			// Update CWFData
-			ucCWFData = dCWFDatd;
+			ucCWFData = data;
 
 			// Save state
 			SaveTheState();

@@ -313,8 +313,8 @@ namespace SharePointWorkflowServices.Reports
 		{
 			// Get process instances XML
 			string spListID = spList.ID.ToString();
-			string listURL	= spFolder.Url;
-			string xml = ReportsHelper.GetProcessesInstancesXml(spListID, listURL);
+			string folderURL	= spFolder.Url;
+			string xml = ReportsHelper.GetProcessesInstancesXml(spListID, folderURL);
 
 			// iterate through the XML searching for the
 			// process instances that match the process passed in.

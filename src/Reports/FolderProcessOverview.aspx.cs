@@ -73,9 +73,9 @@ namespace SharePointWorkflowServices.Reports
 			try
 			{
 				string Sharepointlistid = this.spList.ID.ToString();
-                string FolderId = this.spFolder.Url;
+                string FolderUrl = this.spFolder.Url;
                 
-                string ReportXml = ReportsHelper.GetProcessOverviewXml(Sharepointlistid, FolderId);
+                string ReportXml = ReportsHelper.GetProcessOverviewXml(Sharepointlistid, FolderUrl);
 
 				XmlDocument xmldoc = new XmlDocument();
 				xmldoc.LoadXml(ReportXml);

@@ -58,9 +58,9 @@ namespace SharePointWorkflowServices.Reports
 		
 		}
 
-		private void ucPage_SaveState(CWFData dCWFDatd)
+		private void ucPage_SaveState(CWFData data)
 		{
-			ucCWFData = dCWFDatd;
+			ucCWFData = data;
 			SaveTheState();
 		}
 		private void ucPage_MoveNext (string Panel)

@@ -411,9 +411,9 @@ namespace SourceCode.SharePoint.UserControls
 			int numberOfSubFolders = 0;
 			if (folder.Url.ToLower().IndexOf("/forms") == -1)
 			{
-				foreach (SPFolder tmp in folder.SubFolders)
+				foreach (SPFolder subFolder in folder.SubFolders)
 				{
-					if (tmp.Name.ToLower() != "forms")
+					if (subFolder.Name.ToLower() != "forms")
 					{
 						numberOfSubFolders ++;
 					}
@@ -429,12 +429,12 @@ namespace SourceCode.SharePoint.UserControls
 			}
 			if (folder.Url.ToLower().IndexOf("/forms") == -1)
 			{
-				foreach(SPFolder tmp2 in folder.SubFolders)
+				foreach(SPFolder subFolder in folder.SubFolders)
 				{
-					if (tmp2.SubFolders.Count > 0)
+					if (subFolder.SubFolders.Count > 0)
 					{
 						count = count + 1;
-						NumFoldersInDocLib(tmp2, ref count);
+						NumFoldersInDocLib(subFolder, ref count);
 					}
 				}
 			}

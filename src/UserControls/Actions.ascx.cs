@@ -113,7 +113,7 @@ namespace SharePointWorkflowServices.UserControls
 			tbl.Rows.Add(tblrw);
 			if (null != STC && STC.Count > 0)
 			{
-				foreach(Action SaveAction in STC)
+				foreach(Action action in STC)
 				{
 					tblrw = new TableRow();
 					tblrw.Height=Unit.Parse("24px");
@@ -122,7 +122,7 @@ namespace SharePointWorkflowServices.UserControls
 					
 					RadioButton rdb = new RadioButton();
 					rdb.GroupName = "rbgStages";
-					rdb.ID = "CheckBox" + SaveAction.Order.ToString();
+					rdb.ID = "CheckBox" + action.Order.ToString();
 					tblselectbox.Controls.Add(rdb);
 					tblselectbox.CssClass = "ms-vb-user";
 					tblselectbox.Width=Unit.Parse("20px");
@@ -132,10 +132,10 @@ namespace SharePointWorkflowServices.UserControls
 					TableCell tblorder = new TableCell();
 					DropDownList ddl = new DropDownList();
 					PopulateDDL(ddl, STC);
-					ddl.ID = "FormPosition" + SaveAction.Order.ToString();
-					ddl.Attributes.Add("onchange", "Reorder(this, " + SaveAction.Order.ToString() + ", " + STC.Count +  ");");
+					ddl.ID = "FormPosition" + action.Order.ToString();
+					ddl.Attributes.Add("onchange", "Reorder(this, " + action.Order.ToString() + ", " + STC.Count +  ");");
 
-					ddl.SelectedIndex = (int)(SaveAction.Order);
+					ddl.SelectedIndex = action.Order;
 
 					// if there is only one stage disable it
 					if(STC.Count == 1)
@@ -150,7 +150,7 @@ namespace SharePointWorkflowServices.UserControls
 					tblrw.Cells.Add(tblorder);
 					
 					TableCell tblname = new TableCell();
-					tblname.Text = HttpUtility.HtmlEncode(SaveAction.Name);
+					tblname.Text = HttpUtility.HtmlEncode(action.Name);
 					tblname.CssClass = "ms-vb-user";
 					tblname.Width=Unit.Parse("30%");
 					tblname.Attributes["Style"] = "PADDING-LEFT: 4px";
@@ -158,7 +158,7 @@ namespace SharePointWorkflowServices.UserControls
 
 					TableCell tblnote = new TableCell();
 					//need to decode because its encoded in the config file
-					tblnote.Text = HttpUtility.HtmlEncode(System.Xml.XmlConvert.DecodeName(SaveAction.UserNote));
+					tblnote.Text = HttpUtility.HtmlEncode(System.Xml.XmlConvert.DecodeName(action.UserNote));
 					tblnote.CssClass = "ms-vb-user";
 					tblnote.Attributes["Style"] = "PADDING-LEFT: 4px";
 					tblrw.Cells.Add(tblnote);

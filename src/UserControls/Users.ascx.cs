@@ -272,8 +272,8 @@ namespace SharePointWorkflowServices.UserControls
 
 		private string FormatTitleCase(string text)
 		{
-			string temp = text.Substring(0, 1);
-			return temp.ToUpper() + text.Substring(1, text.Length - 1);
+			string first = text.Substring(0, 1);
+			return first.ToUpper() + text.Substring(1, text.Length - 1);
 		}
 	
 		#region Web Form Designer generated code
