@@ -22,11 +22,6 @@ namespace SharePointWorkflowServices.Tests
 			shared = site;
 		}
 
-		static string SiteXml(SiteFixture site)
-		{
-			return Path.Combine(site.Data, "sharepoint/site.xml");
-		}
-
 		static Browser StartPage(SiteFixture site, string file)
 		{
 			return site.Browser("DEMO\\jdoe").Get(site.Url("ClientEvent.aspx?Process=Document%20Approval&List=" + SiteFixture.ListId + "&Folder=Shared%20Documents&File=Shared%20Documents/" + file));
